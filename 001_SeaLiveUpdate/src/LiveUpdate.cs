@@ -123,7 +123,7 @@ namespace SeaLiveUpdate
                     // clears _event after a stop.
                     while (_event != null)  //Sono in standalone e fino a quando non ricevo il comando di stop, non esco.
                     {
-                        Application.DoEvents();
+                        try { Application.DoEvents(); } catch { } // senza display (Mono) non c'è coda messaggi
                         Thread.Sleep(1000);
                     }
                     _ipcServer.Dispose();

@@ -94,7 +94,7 @@ namespace SolnoRa.LiveUpdate.Client
                 _resource.Size = (decimal)_update.Size;
                 // Only module packages become upgrades; every other package type is reported as a
                 // patch.
-                _resource.Type = (_update.PackageType == Common.LiveUpdateTypes.Module) ? PendingResourceTypes.Upgrade : PendingResourceTypes.Patch;
+                _resource.Type = (_update.PackageType == Common.LiveUpdateTypes.Module) ? PendingResourceTypes.Installation : PendingResourceTypes.Update;
                 _resource.Url = _update.PackageUrl;
                 _resource.Contents = new ProductInformation();
                 _resource.Contents.Name = _update.ProductCode;

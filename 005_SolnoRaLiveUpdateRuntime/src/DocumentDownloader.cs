@@ -5,7 +5,6 @@ using System.Diagnostics;
 using SolnoRa.Common.Utils;
 using SolnoRa.Runtime.Compression.Zip;
 using SolnoRa.Runtime.Services.Schedulation;
-using SolnoRa.Net.Http;
 using SolnoRa.LiveUpdate.Common;
 
 namespace SolnoRa.LiveUpdate.Runtime

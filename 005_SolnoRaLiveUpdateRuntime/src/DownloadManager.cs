@@ -259,7 +259,7 @@ namespace SolnoRa.LiveUpdate.Runtime
 				{
 					case JobState.Transferred:
 						break;
-					case JobState.ClientError:
+					case JobState.Error:
 							Misc.WriteDebug("job_Change", "Errore nel download '" + jobInfo.Url + "' : " + jobInfo.ErrorDescription);
 						break;
 					case JobState.TransientError:
@@ -274,7 +274,7 @@ namespace SolnoRa.LiveUpdate.Runtime
 					case JobState.Transferring:
 						OnDownloadProgress( new DownloadProgressEventArgs(jobInfo, (long)job.Files()[0].Progress.BytesTransferred, (long)job.Files()[0].Progress.BytesTotal) );
 						break;
-					case JobState.Canceled:
+					case JobState.Cancelled:
 							Misc.WriteDebug("job_Change", "job cancelled '" + jobInfo.Url + "' : " + jobInfo.ErrorDescription);
 
 						OnDownloadAbort( new DownloadEventArgs(jobInfo) );

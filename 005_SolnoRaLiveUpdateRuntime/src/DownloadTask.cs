@@ -52,7 +52,7 @@ namespace SolnoRa.LiveUpdate.Runtime
 						{
 							if (_update.AvailableResources[i] != null)
 							{
-								if (_update.AvailableResources[i].State == PendingResourceStates.Offline)
+								if (_update.AvailableResources[i].State == PendingResourceStates.Suspended)
 									_update.AvailableResources[i].Resume();
 							}
 						}

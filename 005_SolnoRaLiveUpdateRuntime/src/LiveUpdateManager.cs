@@ -6,9 +6,6 @@ using System.Diagnostics;
 using System.ComponentModel;
 
 using SolnoRa.Common.Utils;
-using SolnoRa.Common.Net;
-using SolnoRa.Common.Net.NetworkTalker;
-using SolnoRa.Common.Xml.Serializer;
 using SolnoRa.LiveUpdate.Common;
 using SolnoRa.LiveUpdate.Common.Diagnostics;
 using SolnoRa.Runtime.Services;
@@ -184,7 +181,7 @@ namespace SolnoRa.LiveUpdate.Runtime
         }
 
         /// <summary>
-        /// Only Product and ProductUpdate entries are considered, in ascending Position order.
+        /// Only Installation and Update entries are considered, in ascending Date order.
         /// Product information is cached per name for the duration of one call.
         /// </summary>
         public PendingResourceCollection InstalledResources
@@ -195,14 +192,14 @@ namespace SolnoRa.LiveUpdate.Runtime
                 ListDictionary _products = new ListDictionary();
                 PendingResourceCollection _sorted = this.Storage.Resources.Clone();
                 _sorted.SetStorage(this.Storage);
-                _sorted.Sort(PendingResourceSortBy.Position,PendingResourceSortOrder.Ascending);
+                _sorted.Sort(PendingResourceSortBy.Date,PendingResourceSortOrder.Ascending);
                 foreach(PendingResource _resource in _sorted)
                 {
                     
                     switch (_resource.Type)
                     {
-                        case PendingResourceTypes.Product:
-                        case PendingResourceTypes.ProductUpdate:
+                        case PendingResourceTypes.Installation:
+                        case PendingResourceTypes.Update:
                             ProductInformation _productLocal = null;
                             if ((_productLocal = _products[_resource.Contents.Name] as ProductInformation) == null)
                             {
@@ -267,14 +264,14 @@ namespace SolnoRa.LiveUpdate.Runtime
                 ListDictionary _products = new ListDictionary();
                 PendingResourceCollection _sorted = this.Storage.Resources.Clone();
                 _sorted.SetStorage(this.Storage);
-                _sorted.Sort(PendingResourceSortBy.Position,PendingResourceSortOrder.Ascending);
+                _sorted.Sort(PendingResourceSortBy.Date,PendingResourceSortOrder.Ascending);
                 foreach(PendingResource _resource in _sorted)
                 {
                     
                     switch (_resource.Type)
                     {
-                        case PendingResourceTypes.Product:
-                        case PendingResourceTypes.ProductUpdate:
+                        case PendingResourceTypes.Installation:
+                        case PendingResourceTypes.Update:
                             ProductInformation _productLocal = null;
                             if ((_productLocal = _products[_resource.Contents.Name] as ProductInformation) == null)
                             {
@@ -624,8 +621,8 @@ namespace SolnoRa.LiveUpdate.Runtime
             {
                 switch (_resource.Type)
                 {
-                    case PendingResourceTypes.Product:
-                    case PendingResourceTypes.ProductUpdate:
+                    case PendingResourceTypes.Installation:
+                    case PendingResourceTypes.Update:
                         if (IsLiveUpdate(_resource.Contents))
                         {
                             if (_resource.CanInstall)
@@ -864,8 +861,8 @@ namespace SolnoRa.LiveUpdate.Runtime
             {
                 switch (_resource.Type)
                 {
-                    case PendingResourceTypes.Product:
-                    case PendingResourceTypes.ProductUpdate:
+                    case PendingResourceTypes.Installation:
+                    case PendingResourceTypes.Update:
                         this._resourceFinder.UpdateResource(_resource);
                         break;
                 }
@@ -880,8 +877,8 @@ namespace SolnoRa.LiveUpdate.Runtime
 
                 switch (_resource.Type)
                 {
-                    case PendingResourceTypes.Product:
-                    case PendingResourceTypes.ProductUpdate:
+                    case PendingResourceTypes.Installation:
+                    case PendingResourceTypes.Update:
                         this.LaunchLiveUpdateUpdates(_resource);
                         if (this.Settings.StorageCleanAfterDownload)
                             this.Storage.Clean();
@@ -905,20 +902,6 @@ namespace SolnoRa.LiveUpdate.Runtime
     {
         internal LiveUpdateEventArgs()
         {
-        }
-    }
-
-    public class LiveUpdateResourceErrorEventArgs: LiveUpdateResourceEventArgs
-    {
-        private string _message = String.Empty;
-        internal LiveUpdateResourceErrorEventArgs(PendingResource resource,string message): base(resource)
-        {
-            _message = message;
-        }
-
-        public string Message
-        {
-            get { return _message; }
         }
     }
 

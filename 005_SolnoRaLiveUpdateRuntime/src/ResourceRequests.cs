@@ -1,7 +1,6 @@
 using SolnoRa.LiveUpdate.Common;
 using SolnoRa.Net;
 using SolnoRa.Common.Utils;
-using SolnoRa.Runtime.Services.Logging;
 
 namespace SolnoRa.LiveUpdate.Runtime
 {

@@ -199,7 +199,7 @@ namespace SolnoRa.LiveUpdate.UI
 			// ignored.
 			foreach (PendingResource resource in this._application.ServerState.StorageResources)
 			{
-				if ((resource.Type == PendingResourceTypes.UpdateDefinition) || (resource.Type == PendingResourceTypes.Update))
+				if ((resource.Type == PendingResourceTypes.Installation) || (resource.Type == PendingResourceTypes.Update))
 				{
 					scaricabili += 1;
 					// This counter grows for each stored update that is not in the installed list.
@@ -239,7 +239,7 @@ namespace SolnoRa.LiveUpdate.UI
 			// matches the table.
 			foreach (PendingResource resource in this._application.ServerState.AvailableResources)
 			{
-				if ((resource.Type == PendingResourceTypes.UpdateDefinition) || (resource.Type == PendingResourceTypes.Update))
+				if ((resource.Type == PendingResourceTypes.Installation) || (resource.Type == PendingResourceTypes.Update))
 				{
 					disponibili += 1;
 				}
@@ -362,28 +362,28 @@ namespace SolnoRa.LiveUpdate.UI
 			String statetext = String.Empty;
 			switch (state)
 			{
-				case PendingResourceStates.Undefined:
+				case PendingResourceStates.Queued:
 					statetext = "In coda";
 					break;
 				case PendingResourceStates.Connecting:
 					statetext = "Connessione";
 					break;
-				case PendingResourceStates.Downloading:
+				case PendingResourceStates.Transferring:
 					statetext = "Download in corso";
 					break;
-				case PendingResourceStates.DownloadError:
+				case PendingResourceStates.TransientError:
 					statetext = "Errore in download";
 					break;
-				case PendingResourceStates.Error:
+				case PendingResourceStates.Errors:
 					statetext = "Errore";
 					break;
-				case PendingResourceStates.Paused:
+				case PendingResourceStates.Suspended:
 					statetext = "In pausa";
 					break;
-				case PendingResourceStates.Ready:
+				case PendingResourceStates.Transferred:
 					statetext = "Completato";
 					break;
-				case PendingResourceStates.Committed:
+				case PendingResourceStates.Acknowledged:
 					statetext = "Confermato";
 					break;
 				case PendingResourceStates.Cancelled:
@@ -424,7 +424,7 @@ namespace SolnoRa.LiveUpdate.UI
 						// gets image 0.
 						switch (resource.State)
 						{
-							case PendingResourceStates.Downloading:
+							case PendingResourceStates.Transferring:
 								row.Cells[7].Image = this.ilAvailableUpdates.Images[3];
 								break;
 							default:
@@ -467,11 +467,11 @@ namespace SolnoRa.LiveUpdate.UI
 				// and only while unlocked and connected.
 				switch ((row.Tag as PendingResource).State)
 				{
-					case PendingResourceStates.Undefined:
+					case PendingResourceStates.Queued:
 					case PendingResourceStates.Connecting:
-					case PendingResourceStates.Downloading:
-					case PendingResourceStates.Error:
-					case PendingResourceStates.DownloadError:
+					case PendingResourceStates.Transferring:
+					case PendingResourceStates.Errors:
+					case PendingResourceStates.TransientError:
 						row.Cells[9].Enabled = true;
 						break;
 					default:
@@ -692,7 +692,7 @@ namespace SolnoRa.LiveUpdate.UI
 						switch (resource.Type)
 						{
 							case PendingResourceTypes.Update:
-							case PendingResourceTypes.UpdateDefinition:
+							case PendingResourceTypes.Installation:
 								break;
 							default:
 								continue;
@@ -746,7 +746,7 @@ namespace SolnoRa.LiveUpdate.UI
 					switch (resource.Type)
 					{
 						case PendingResourceTypes.Update:
-						case PendingResourceTypes.UpdateDefinition:
+						case PendingResourceTypes.Installation:
 							// Eleven cells, indices 0 to 10, as UpdateAvailableResource writes
 							// them.
 							Row row = new Row();

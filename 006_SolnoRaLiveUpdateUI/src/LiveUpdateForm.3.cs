@@ -89,11 +89,11 @@ namespace SolnoRa.LiveUpdate.UI
 						case AvailableUpdatesColumns.ActionDownload:
 							if (Active)
 							{
-								// An Incomplete download is resumed rather than started again from
+								// A Suspended download is resumed rather than started again from
 								// the beginning.
-								if (resource.State == PendingResourceStates.Incomplete)
+								if (resource.State == PendingResourceStates.Suspended)
 								{
-									_application.LiveUpdateClient.Request(resource, ResourceRequests.Resume);
+									_application.LiveUpdateClient.Request(resource, ResourceRequests.Download);
 								}
 								else
 								{
@@ -144,7 +144,7 @@ namespace SolnoRa.LiveUpdate.UI
 							{
 								if (_application.Question("Si vuole annullare il download di '" + resource.Description + "'?"))
 								{
-									_application.LiveUpdateClient.Request(resource, ResourceRequests.Cancel);
+									_application.LiveUpdateClient.Request(resource, ResourceRequests.Abort);
 								}
 							}
 							break;
@@ -201,7 +201,7 @@ namespace SolnoRa.LiveUpdate.UI
 										frm.OnStart += new StartHandler(frm_OnStart);
 										frm.Tag = resource;
 										_application.ShowDialog(frm);
-										_application.LiveUpdateClient.Request(RequestActions.RefreshStorage);
+										_application.LiveUpdateClient.Request(RequestActions.RefreshInstalledResources);
 									}
 								}
 							}
@@ -394,7 +394,7 @@ namespace SolnoRa.LiveUpdate.UI
 								// request is sent. Exceptions are swallowed, so a failed request
 								// leaves the checkbox as the user set it.
 								resource.CanInstall = e.Cell.Checked;
-								_application.LiveUpdateClient.Request(resource, ResourceRequests.Update);
+								_application.LiveUpdateClient.Request(resource, ResourceRequests.Set);
 							}
 							break;
 					}
@@ -526,7 +526,7 @@ namespace SolnoRa.LiveUpdate.UI
 						case SchedulerColumns.ActionNow:
 							if (Active)
 							{
-								_application.LiveUpdateClient.Request(task, TaskRequests.RunNow);
+								_application.LiveUpdateClient.Request(task, TaskRequests.Execute);
 								try
 								{
 									_formWait = new FormWait();
@@ -557,7 +557,7 @@ namespace SolnoRa.LiveUpdate.UI
 					_application.ShowDialog(frm);
 					if (!frm.Canceled)
 					{
-						_application.LiveUpdateClient.Request(_application.ServerState.Settings, SettingsRequests.Update);
+						_application.LiveUpdateClient.Request(_application.ServerState.Settings, SettingsRequests.Set);
 					}
 				}
 			}
@@ -651,8 +651,8 @@ namespace SolnoRa.LiveUpdate.UI
 						{
 							// The settings are sent before the task, because the dialogs may
 							// change both.
-							_application.LiveUpdateClient.Request(_application.ServerState.Settings, SettingsRequests.Update);
-							_application.LiveUpdateClient.Request(task, TaskRequests.Update);
+							_application.LiveUpdateClient.Request(_application.ServerState.Settings, SettingsRequests.Set);
+							_application.LiveUpdateClient.Request(task, TaskRequests.Set);
 							RefreshSchedulerState();
 						}
 					}
@@ -700,7 +700,7 @@ namespace SolnoRa.LiveUpdate.UI
 							if (this.Active)
 							{
 								task.Activated = e.Cell.Checked;
-								_application.LiveUpdateClient.Request(task, TaskRequests.Update);
+								_application.LiveUpdateClient.Request(task, TaskRequests.Set);
 							}
 							break;
 					}
@@ -772,7 +772,7 @@ namespace SolnoRa.LiveUpdate.UI
 		/// <param name="args">Argomenti dell'evento.</param>
 		private void PanelAccepted_Handler(object sender, EventArgs args)
 		{
-			_application.LiveUpdateClient.Request((sender as ProductOptionPanel).ProviderSection, SectionsRequests.Update);
+			_application.LiveUpdateClient.Request((sender as ProductOptionPanel).ProviderSection, SectionsRequests.Set);
 		}
 
 		/// <summary>
@@ -820,7 +820,7 @@ namespace SolnoRa.LiveUpdate.UI
 				Task task = _application.ServerState.Tasks["::RESOURCEFINDER_TASK::"];
 				if (task != null)
 				{
-					_application.LiveUpdateClient.Request(task, TaskRequests.RunNow);
+					_application.LiveUpdateClient.Request(task, TaskRequests.Execute);
 					try
 					{
 						_formWait = new FormWait();
@@ -834,7 +834,7 @@ namespace SolnoRa.LiveUpdate.UI
 		}
 		private void DoRefreshInstallState()
 		{
-			_application.LiveUpdateClient.Request(RequestActions.RefreshStorage);
+			_application.LiveUpdateClient.Request(RequestActions.RefreshInstalledResources);
 			try
 			{
 				_formWait = new FormWait();
@@ -934,7 +934,7 @@ namespace SolnoRa.LiveUpdate.UI
 
 		/// <summary>
 		/// New resources are announced only while a wait dialog is open, and only those of type
-		/// Document or UpdateFile are counted. For example, 3 such resources give "Sono disponibili
+		/// Document or Update are counted. For example, 3 such resources give "Sono disponibili
 		/// 3 nuovi aggiornamenti:" followed by one line per description. With none, nothing is
 		/// shown.
 		/// </summary>
@@ -950,7 +950,7 @@ namespace SolnoRa.LiveUpdate.UI
 						switch (resource.Type)
 						{
 							case PendingResourceTypes.Document:
-							case PendingResourceTypes.UpdateFile:
+							case PendingResourceTypes.Update:
 								resoursesDocument.Add(resource);
 								break;
 						}
@@ -1016,7 +1016,7 @@ namespace SolnoRa.LiveUpdate.UI
 
 		/// <summary>
 		/// Runs the installation for the resource stored in the dialog's Tag. A successful
-		/// UpdateFile gets no message here. A successful Document shows a completion message and
+		/// Update gets no message here. A successful Document shows a completion message and
 		/// requests a full refresh.
 		/// </summary>
 		private void frm_OnStart(object sender, EventArgs e)
@@ -1028,7 +1028,7 @@ namespace SolnoRa.LiveUpdate.UI
 				{
 					switch ((frm.Tag as PendingResource).Type)
 					{
-						case PendingResourceTypes.UpdateFile:
+						case PendingResourceTypes.Update:
 							break;
 
 						case PendingResourceTypes.Document:

@@ -115,7 +115,7 @@ namespace SolnoRa.LiveUpdate.UI
                 {
                     // The start request is sent before the wait form is shown, because the modal
                     // dialog blocks until an event handler closes it.
-                    _application.LiveUpdateClient.Request(download, TaskRequests.Start);
+                    _application.LiveUpdateClient.Request(download, TaskRequests.Execute);
                     try
                     {
                         _formWait = new FormWait();
@@ -174,7 +174,7 @@ namespace SolnoRa.LiveUpdate.UI
 					// Settings are sent to the service only when the proxy dialog was confirmed.
 					if (!form.Canceled)
 					{
-						_application.LiveUpdateClient.Request(_application.ServerState.Settings, SettingsRequests.Update);
+						_application.LiveUpdateClient.Request(_application.ServerState.Settings, SettingsRequests.Set);
 					}
 				}
 			}
@@ -277,7 +277,7 @@ namespace SolnoRa.LiveUpdate.UI
 			{
 				try
 				{
-					_application.LiveUpdateClient.Request(RequestActions.GetState);
+					_application.LiveUpdateClient.Request(RequestActions.Refresh);
 				}
 				catch
 				{
@@ -294,7 +294,7 @@ namespace SolnoRa.LiveUpdate.UI
 			if (_application.ServerState.Settings.RequirePasswordForPanelAccess != this.chkRequestPassword.Checked)
 			{
 				_application.ServerState.Settings.RequirePasswordForPanelAccess = this.chkRequestPassword.Checked;
-				_application.LiveUpdateClient.Request(_application.ServerState.Settings, SettingsRequests.Update);
+				_application.LiveUpdateClient.Request(_application.ServerState.Settings, SettingsRequests.Set);
 			}
 		}
 

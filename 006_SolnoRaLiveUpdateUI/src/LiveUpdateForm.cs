@@ -211,11 +211,11 @@ private System.Windows.Forms.Label label6;
 			// pushed.
 			toolActivate.Pushed = !_active;
 
-			// Agent is the default running type; only the Base product version switches the
-			// service controller to Sample.
-			LiveUpdateServerRunningType s = LiveUpdateServerRunningType.Agent;
+			// The service is the default running type; only the Base product version switches the
+			// service controller to the standalone server.
+			LiveUpdateServerRunningType s = LiveUpdateServerRunningType.RunAsService;
 			if (LiveUpdateEnvironment.Istance.ProductVersion == LiveUpdateEnvironment.LUVersion.Base)
-				s = LiveUpdateServerRunningType.Sample;
+				s = LiveUpdateServerRunningType.RunAsStandAlone;
 
 			// The service controller is built in the private constructor so every public overload
 			// gets one before any handler can reach it.

@@ -6,6 +6,7 @@ using SolnoRa.LiveUpdate.Common;
 using SolnoRa.Common.IPC;
 namespace SolnoRa.LiveUpdate.UI
 {
+	using Client = SolnoRa.Common.IPC.Client;
 	/// <summary>
 	/// Wraps either a Windows service or a local process reached through an IPC client; exactly one
 	/// of serviceController1 and _client is created, chosen by the running type.
@@ -18,7 +19,7 @@ namespace SolnoRa.LiveUpdate.UI
 		private Client		_client;
 		private string		_machineName;
 
-		public LiveUpdateServiceController() : this( LiveUpdateServerRunningType.Service )
+		public LiveUpdateServiceController() : this( LiveUpdateServerRunningType.RunAsService )
 		{
 		
 		}
@@ -26,10 +27,10 @@ namespace SolnoRa.LiveUpdate.UI
 		public LiveUpdateServiceController( LiveUpdateServerRunningType serverRunningType )
 		{
 			_serverRunningType = serverRunningType;
-			if( _serverRunningType == LiveUpdateServerRunningType.Service )
+			if( _serverRunningType == LiveUpdateServerRunningType.RunAsService )
 			{			
 				this.serviceController1 = new System.ServiceProcess.ServiceController();
-				this.serviceController1.ServiceName = "GarteviaLiveUpdate";			
+				this.serviceController1.ServiceName = "MineVex";			
 			}
 			else
 				_client = new Client( SERVER_NAME );
@@ -40,7 +41,7 @@ namespace SolnoRa.LiveUpdate.UI
 			get{
 				ServiceState	state = ServiceState.None;
 				
-				if( _serverRunningType == LiveUpdateServerRunningType.Service )
+				if( _serverRunningType == LiveUpdateServerRunningType.RunAsService )
 				{
 					// Status is cached by ServiceController, so it is refreshed before being read;
 					// any failure while reading leaves the state as None.
@@ -71,12 +72,12 @@ namespace SolnoRa.LiveUpdate.UI
 		public string MachineName
 		{			
 			get{
-				if( _serverRunningType == LiveUpdateServerRunningType.Service )
+				if( _serverRunningType == LiveUpdateServerRunningType.RunAsService )
 					return serviceController1.MachineName;
 				return _machineName;
 				}
 			set{ 
-				if( _serverRunningType == LiveUpdateServerRunningType.Service )
+				if( _serverRunningType == LiveUpdateServerRunningType.RunAsService )
 					serviceController1.MachineName = value;
 				// The name is always kept locally too, because IsLocalhost reads _machineName in
 				// process mode.
@@ -86,7 +87,7 @@ namespace SolnoRa.LiveUpdate.UI
 		
 		public void StartAndWait()
 		{
-			if( _serverRunningType == LiveUpdateServerRunningType.Service )
+			if( _serverRunningType == LiveUpdateServerRunningType.RunAsService )
 			{
 				serviceController1.Start();
 				// Blocks up to one minute; WaitForStatus throws a timeout if the service is not
@@ -120,7 +121,7 @@ namespace SolnoRa.LiveUpdate.UI
 		
 		public void StopAndWait()
 		{
-			if( _serverRunningType == LiveUpdateServerRunningType.Service )
+			if( _serverRunningType == LiveUpdateServerRunningType.RunAsService )
 			{
 				serviceController1.Stop();
 				serviceController1.WaitForStatus( ServiceControllerStatus.Stopped, new System.TimeSpan(0, 0, 1, 0, 0) );
@@ -131,7 +132,7 @@ namespace SolnoRa.LiveUpdate.UI
 				// exit.
 				if( _client != null && _client.ServerRunning == true )
 				{
-					_client.SendMessage( new Message( MessageCode.StopService ) );
+					_client.SendMessage( new Message( MessageCode.AnyFilesDelete ) );
 				}
 			}
 		}

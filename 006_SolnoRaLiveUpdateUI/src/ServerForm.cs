@@ -33,10 +33,10 @@ namespace SolnoRa.LiveUpdate.UI
 			InitializeComponent();
 			// The controller type follows the product edition: Enterprise edition controls the
 			// enterprise service, everything else the standalone one.
-			SolnoRa.LiveUpdate.Runtime.LiveUpdateServerRunningType x = LiveUpdateServerRunningType.Standalone;
+			SolnoRa.LiveUpdate.Runtime.LiveUpdateServerRunningType x = LiveUpdateServerRunningType.RunAsStandAlone;
 			if (LiveUpdateEnvironment.Istance.ProductVersion == LiveUpdateEnvironment.LUVersion.EnterpriseEdition)
 			{
-				x = LiveUpdateServerRunningType.Enterprise;
+				x = LiveUpdateServerRunningType.RunAsService;
 			}
 			myServiceController = new LiveUpdateServiceController(x);
 		}

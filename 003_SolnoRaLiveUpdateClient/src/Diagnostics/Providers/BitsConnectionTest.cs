@@ -86,7 +86,7 @@ namespace SolnoRa.LiveUpdate.Client.Diagnostics.Providers
                     // already have completed it.
                     if (_job.State == Runtime.Services.BITS.JobState.Transferred)
                         _job.Complete();
-                    else if (_job.State != Runtime.Services.BITS.JobState.Complete)
+                    else if (_job.State != Runtime.Services.BITS.JobState.Acknowledged)
                         _job.Cancel();
                 }
                 catch { }
@@ -117,7 +117,7 @@ namespace SolnoRa.LiveUpdate.Client.Diagnostics.Providers
                 switch (_job.State)
                 {
                     case Runtime.Services.BITS.JobState.TransientError:
-                    case Runtime.Services.BITS.JobState.Complete:
+                    case Runtime.Services.BITS.JobState.Acknowledged:
                         return;
                     case Runtime.Services.BITS.JobState.Transferred:
                         _failed = false;

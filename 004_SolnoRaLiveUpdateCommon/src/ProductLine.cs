@@ -1,8 +1,7 @@
 using System;
-using SolnoRa.LiveUpdate.Common;
 using SolnoRa.Common.Utils;
 
-namespace SolnoRa.LiveUpdate.Client.ProductProviders
+namespace SolnoRa.LiveUpdate.Common
 {
     /// <summary>
     /// A named product line with its modules. Name and description default to empty strings, and
