@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Threading;
 using SolnoRa.LiveUpdate.Client;
 using SolnoRa.LiveUpdate.Common;
+using SolnoRa.Runtime.Services.Schedulation;
 using Xunit;
 
 namespace SolnoRa.LiveUpdate.Tests
@@ -76,6 +77,25 @@ namespace SolnoRa.LiveUpdate.Tests
 			SolnoRaLiveUpdateClient client = new SolnoRaLiveUpdateClient(url);
 			client.Start();
 			return client;
+		}
+
+		private class Manager : ILiveUpdateManager
+		{
+			public Manager(string path) { Scheduler = Scheduler.Read(path); }
+			public Scheduler Scheduler { get; private set; }
+		}
+
+		private void Store(Storage storage, string id, string version)
+		{
+			PendingResource resource = new PendingResource();
+			resource.Id = id;
+			resource.Name = "pacchetto.zip";
+			resource.Type = PendingResourceTypes.Update;
+			resource.Contents = Product("Base", "EBR", version);
+			storage.Resources.Add(resource).Create();
+			string content = Directory.CreateDirectory(Path.Combine(_folder, id)).FullName;
+			File.WriteAllText(Path.Combine(content, id + ".txt"), version);
+			new SolnoRa.Runtime.Compression.Zip.FastZip().CreateZip(resource.FullPath, content, false, "");
 		}
 
 		private static Credential Account(string password)
@@ -151,6 +171,35 @@ namespace SolnoRa.LiveUpdate.Tests
 			Assert.True(transferred.WaitOne(20000), job.ErrorDescription);
 			job.Complete();
 			Assert.Equal("contenuto", File.ReadAllText(target));
+		}
+
+		[Fact]
+		public void EBridgeTaskInstallsTheStoredPackagesNewerThanTheInstalledProduct()
+		{
+			string information = Path.Combine(_folder, "ebridge.xml");
+			Product("Base", "EBR", "2.0.0.0").Write(information);
+			Storage storage = Storage.Read(Path.Combine(_folder, "storage.config"));
+			Store(storage, "aa-nuovo", "2.1.0.0");
+			Store(storage, "bb-vecchio", "1.9.0.0");
+			storage.Write();
+			ProductProviderBase provider = new SolnoRaLiveUpdateClient(string.Empty).Providers["eBridge"];
+			Section options = new Section("eBridge");
+			options["ProductInformationPath"] = information;
+			provider.SetOptions(options);
+			provider.SetStorage(Path.Combine(_folder, "storage.config"));
+			Manager manager = new Manager(Path.Combine(_folder, "scheduler.config"));
+			provider.Start(manager);
+
+			ManualResetEvent done = new ManualResetEvent(false);
+			manager.Scheduler.TaskComplete += delegate { done.Set(); };
+			manager.Scheduler.SystemTasks["::EBRIDGEINSTALLER_TASK::"].Force = true;
+			manager.Scheduler.Start();
+			Assert.True(done.WaitOne(10000));
+			manager.Scheduler.Stop();
+			provider.Stop(manager);
+			// the installer extracted the newer package only (it holds no setup to run)
+			string[] extracted = Directory.GetFiles(Path.Combine(Path.GetTempPath(), "eBridge Live Update"), "*.txt", SearchOption.AllDirectories);
+			Assert.Equal(new[] { "aa-nuovo.txt" }, Array.ConvertAll(extracted, Path.GetFileName));
 		}
 	}
 }

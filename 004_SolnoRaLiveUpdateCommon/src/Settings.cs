@@ -159,6 +159,7 @@ namespace SolnoRa.LiveUpdate.Common
 				XmlReaderSettings readerSettings = new XmlReaderSettings();
 				readerSettings.DtdProcessing = DtdProcessing.Prohibit;
 				readerSettings.XmlResolver = null;
+				readerSettings.CloseInput = true;
 				using (XmlReader reader = XmlReader.Create(new StreamReader(path, Encoding.UTF8), readerSettings))
 				{
 					settings = serializer.Deserialize(reader) as Settings;

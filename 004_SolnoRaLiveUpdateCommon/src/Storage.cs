@@ -70,6 +70,7 @@ namespace SolnoRa.LiveUpdate.Common
 				XmlReaderSettings settings = new XmlReaderSettings();
 				settings.DtdProcessing = DtdProcessing.Prohibit;
 				settings.XmlResolver = null;
+				settings.CloseInput = true;
 				using (XmlReader reader = XmlReader.Create(new StreamReader(path, Encoding.UTF8), settings))
 				{
 					storage = serializer.Deserialize(reader) as Storage;
@@ -88,9 +89,12 @@ namespace SolnoRa.LiveUpdate.Common
 			try
 			{
 				XmlSerializer serializer = new XmlSerializer(typeof(Storage));
+				// Written as plain copies: the runtime stores its own PendingResource subclass here.
+				Storage copy = new Storage();
+				foreach (PendingResource resource in _resources) copy._resources.Add(resource.Clone());
 				using (StreamWriter writer = new StreamWriter(_fullPath, false, Encoding.UTF8))
 				{
-					serializer.Serialize(writer, this);
+					serializer.Serialize(writer, copy);
 				}
 				ret = true;
 			}

@@ -210,7 +210,7 @@ namespace SolnoRa.LiveUpdate.Runtime
 				{
 					job.Complete();
 
-					OnDownloadComplete( new DownloadEventArgs(jobInfo) );
+					lock (this) OnDownloadComplete( new DownloadEventArgs(jobInfo) ); // un completamento alla volta: Status e Storage non sono sincronizzati
 					_jobs.Remove(jobInfo.Id);
 				}
 				catch(Exception exc)

@@ -261,7 +261,7 @@ namespace SolnoRa.LiveUpdate.Runtime
 
 		private void liveUpdateManager_Updating(object sender, LiveUpdateResourceEventArgs e)
 		{
-			_notifier.BroadCastingSend(new DataStream("notify::serverupdate", _notifier.ObjectToString(e.Resource)));
+			_notifier.BroadCastingSend(new DataStream("notify::serverupdate", _notifier.ObjectToString(e.Resource.Clone())));
 		}
 
 		private void Scheduler_TaskError(object sender, SchedulerTaskEventArgs e)

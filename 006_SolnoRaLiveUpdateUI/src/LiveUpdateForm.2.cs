@@ -120,9 +120,9 @@ namespace SolnoRa.LiveUpdate.UI
 							else
 							{
 								var giorno = String.Empty;
-								// With a date assigned, the schedule is described as daily;
+								// A task that is not weekly is described as daily;
 								// otherwise the weekday of Date names the recurrence.
-								if (task.DateAssigned)
+								if (task.Mode != TaskStartModes.weekly)
 								{
 									giorno = "tutti i giorni";
 								}

@@ -205,7 +205,7 @@ namespace SolnoRa.LiveUpdate.UI
 				XPTable.Models.Row item = tmStorage.Selections.SelectedItems[0];
 				// Same approach as the abort menu: the export action is routed through the storage
 				// table's button handler.
-				XPTable.Events.CellButtonEventArgs ce = new XPTable.Events.CellButtonEventArgs(item.Cells[0], 7, item.Index);
+				XPTable.Events.CellButtonEventArgs ce = new XPTable.Events.CellButtonEventArgs(item.Cells[0], 6, item.Index);
 				tableStorage_CellButtonClicked(sender, ce);
 			}
 		}

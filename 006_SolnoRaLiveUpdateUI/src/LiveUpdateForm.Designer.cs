@@ -347,7 +347,7 @@ namespace SolnoRa.LiveUpdate.UI
 				SetColumn(this.dateTimeColumn3, "Data", 70, null),
 				SetColumn(this.numberColumn1, "KB", 50, null),
 				SetColumn(this.textColumn3, "Stato", 100, null),
-				SetColumn(this.progressBarColumn1, "Avanzamento", 80, null),
+				SetColumn(this.progressBarColumn1, "Avanzamento", 85, null),
 				SetColumn(this.buttonColumn1, "Info", 45, "Informazioni sull'aggiornamento"),
 				SetColumn(this.buttonColumn2, "Scarica", 50, "Scarica l'aggiornamento"),
 				SetColumn(this.buttonColumn7, "Doc.", 45, "Visualizza il documento associato"),
@@ -416,8 +416,8 @@ namespace SolnoRa.LiveUpdate.UI
 			this.cmScheduler.Columns.AddRange(new XPTable.Models.Column[] {
 				SetColumn(this.checkBoxColumn1, "Attiva", 45, "Attiva o disattiva l'operazione"),
 				SetColumn(this.textColumn5, "Operazione", 220, null),
-				SetColumn(this.dateTimeColumn1, "Prossima esecuzione", 120, null),
-				SetColumn(this.dateTimeColumn2, "Ultima esecuzione", 120, null),
+				SetColumn(this.dateTimeColumn1, "Prossima esecuzione", 130, null),
+				SetColumn(this.dateTimeColumn2, "Ultima esecuzione", 130, null),
 				SetColumn(this.buttonColumn3, "Modifica", 60, "Modifica la pianificazione"),
 				SetColumn(this.buttonColumn4, "Esegui", 60, "Esegui ora l'operazione"),
 				SetColumn(this.textColumn6, "Note", 200, null)});

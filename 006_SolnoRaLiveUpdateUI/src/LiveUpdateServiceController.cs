@@ -132,7 +132,7 @@ namespace SolnoRa.LiveUpdate.UI
 				// exit.
 				if( _client != null && _client.ServerRunning == true )
 				{
-					_client.SendMessage( new Message( MessageCode.AnyFilesDelete ) );
+					_client.SendMessage( new Message( MessageCode.StopService ) );
 				}
 			}
 		}

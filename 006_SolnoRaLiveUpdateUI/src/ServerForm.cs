@@ -150,10 +150,6 @@ namespace SolnoRa.LiveUpdate.UI
 			this.txtServer.Text = "";
 			this.txtServer.Validated += new System.EventHandler(this.txtServer_Validated);
 			// 
-			// serviceController1
-			// 
-			this.serviceController1.ServiceName = "GarteviaLiveUpdate";
-			// 
 			// lblServiceState
 			// 
 			this.lblServiceState.BackColor = System.Drawing.Color.Transparent;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
 using SolnoRa.LiveUpdate.Common;
@@ -32,7 +31,7 @@ namespace UpdateService
 		public void Start()
 		{
 			_listener.Start();
-			new Thread(Listen) { IsBackground = true }.Start();
+			_listener.BeginGetContext(Accept, null);
 		}
 
 		public void Stop()
@@ -40,17 +39,19 @@ namespace UpdateService
 			_listener.Close();
 		}
 
-		private void Listen()
+		private void Accept(IAsyncResult result)
 		{
-			while (_listener.IsListening)
+			HttpListenerContext context;
+			try
 			{
-				try
-				{
-					HttpListenerContext context = _listener.GetContext();
-					ThreadPool.QueueUserWorkItem(delegate { Answer(context); });
-				}
-				catch { }
+				context = _listener.EndGetContext(result);
+				_listener.BeginGetContext(Accept, null);
 			}
+			catch
+			{
+				return;
+			}
+			Answer(context);
 		}
 
 		private void Answer(HttpListenerContext context)

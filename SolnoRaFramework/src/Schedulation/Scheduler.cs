@@ -60,6 +60,7 @@ namespace SolnoRa.Runtime.Services.Schedulation
 				XmlReaderSettings settings = new XmlReaderSettings();
 				settings.DtdProcessing = DtdProcessing.Prohibit;
 				settings.XmlResolver = null;
+				settings.CloseInput = true;
 				using (XmlReader reader = XmlReader.Create(new StreamReader(path, Encoding.UTF8), settings))
 				{
 					scheduler = serializer.Deserialize(reader) as Scheduler;
