@@ -181,6 +181,8 @@ namespace SolnoRa.LiveUpdate.Tests
 			Storage storage = Storage.Read(Path.Combine(_folder, "storage.config"));
 			Store(storage, "aa-nuovo", "2.1.0.0");
 			Store(storage, "bb-vecchio", "1.9.0.0");
+			Store(storage, "cc-bloccato", "2.2.0.0");
+			storage.Resources["cc-bloccato"].CanInstall = false;
 			storage.Write();
 			ProductProviderBase provider = new SolnoRaLiveUpdateClient(string.Empty).Providers["eBridge"];
 			Section options = new Section("eBridge");
@@ -197,7 +199,7 @@ namespace SolnoRa.LiveUpdate.Tests
 			Assert.True(done.WaitOne(10000));
 			manager.Scheduler.Stop();
 			provider.Stop(manager);
-			// the installer extracted the newer package only (it holds no setup to run)
+			// the installer extracted the newer package only, not the one flagged not to install (no setup to run)
 			string[] extracted = Directory.GetFiles(Path.Combine(Path.GetTempPath(), "eBridge Live Update"), "*.txt", SearchOption.AllDirectories);
 			Assert.Equal(new[] { "aa-nuovo.txt" }, Array.ConvertAll(extracted, Path.GetFileName));
 		}

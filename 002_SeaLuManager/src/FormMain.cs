@@ -266,6 +266,8 @@ namespace SeaLuManager
 			}
 			catch{}
 
+			// Under Mono Application.Exit raises Closing again on this form: unhooked first, so it runs once.
+			this.Closing -= new System.ComponentModel.CancelEventHandler(this.FormMain_Closing);
 			Application.Exit();
 		}
 
@@ -273,6 +275,13 @@ namespace SeaLuManager
 		private void mnuClose_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
+			// Under Mono a form does not close while a modal one (the control panel) is open, and
+			// the quit posted from inside that loop is lost: the process is then left directly.
+			if (!this.IsDisposed)
+			{
+				Application.Exit();
+				Environment.Exit(0);
+			}
 		}
 
 		private void mnuShowPanel_Click(object sender, System.EventArgs e)

@@ -834,14 +834,14 @@ namespace SolnoRa.LiveUpdate.UI
 		}
 		private void DoRefreshInstallState()
 		{
-			_application.LiveUpdateClient.Request(RequestActions.RefreshInstalledResources);
 			try
 			{
 				_formWait = new FormWait();
 				_formWait.Description = "Verifica versioni installate";
 				// This dialog stays open until a completion or error event arrives whose Id equals
-				// this Motivation text.
+				// this Motivation text; the request goes after it, as the answer can come at once.
 				_formWait.Motivation = "RefreshInstallState";
+				_application.LiveUpdateClient.Request(RequestActions.RefreshInstalledResources);
 				_application.ShowDialog(_formWait);
 			}
 			catch { }

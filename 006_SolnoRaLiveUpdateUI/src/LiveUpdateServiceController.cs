@@ -128,11 +128,12 @@ namespace SolnoRa.LiveUpdate.UI
 			}
 			else
 			{
-				// Sends a stop request only when the server answers, and does not wait for it to
-				// exit.
+				// Sends a stop request only when the server answers, then gives it the time to
+				// stop, as StartAndWait does to start.
 				if( _client != null && _client.ServerRunning == true )
 				{
 					_client.SendMessage( new Message( MessageCode.StopService ) );
+					System.Threading.Thread.Sleep( 3000 );
 				}
 			}
 		}

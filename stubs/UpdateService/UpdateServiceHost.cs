@@ -71,11 +71,12 @@ namespace UpdateService
 			catch (Exception exc)
 			{
 				Console.Error.WriteLine(exc);
-				context.Response.StatusCode = 500;
+				// A download the client broke off has its headers sent already.
+				try { context.Response.StatusCode = 500; } catch { }
 			}
 			finally
 			{
-				context.Response.Close();
+				try { context.Response.Close(); } catch { }
 			}
 		}
 

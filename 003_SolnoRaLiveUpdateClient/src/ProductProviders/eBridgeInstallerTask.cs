@@ -7,7 +7,7 @@ namespace SolnoRa.LiveUpdate.Client.ProductProviders
     /// <summary>
     /// The "::EBRIDGEINSTALLER_TASK::" system task: installs, oldest first, the stored eBridge
     /// packages that are installable (a module newer than the installed one, whose minimum
-    /// version the installed one reaches).
+    /// version the installed one reaches) and not flagged as not to install.
     /// </summary>
     internal class eBridgeInstallerTask : TaskRegistration
     {
@@ -36,7 +36,7 @@ namespace SolnoRa.LiveUpdate.Client.ProductProviders
                 PendingResourceCollection _resources = new PendingResourceCollection(_storage);
                 foreach (PendingResource _resource in _storage.Resources)
                 {
-                    if (_resource.Contents.Name != _provider.Name || _resource.Type == PendingResourceTypes.Document)
+                    if (_resource.Contents.Name != _provider.Name || _resource.Type == PendingResourceTypes.Document || !_resource.CanInstall)
                         continue;
                     foreach (Module _module in _resource.Contents.GetModules())
                     {
