@@ -28,7 +28,7 @@ namespace SolnoRa.LiveUpdate.Tests
 		{
 			Directory.CreateDirectory(_folder);
 			_catalog = new UpdateService.CatalogServerProvider(Path.Combine(_folder, "data"), new Dictionary<string, string> { { "mario", "segreto" } });
-			int port = FreePort();
+			int port = ServerTests.FreePort();
 			_url = "http://127.0.0.1:" + port + "/UpdateService.asmx";
 			_host = new UpdateService.UpdateServiceHost(port, _catalog);
 			_host.Start();
@@ -38,15 +38,6 @@ namespace SolnoRa.LiveUpdate.Tests
 		{
 			_host.Stop();
 			try { Directory.Delete(_folder, true); } catch { }
-		}
-
-		private static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
 		}
 
 		private string FileWith(string name, string text)
@@ -143,7 +134,7 @@ namespace SolnoRa.LiveUpdate.Tests
 		[Fact]
 		public void IsAliveFailsWithAMessageWhenTheServiceIsDown()
 		{
-			SolnoRaLiveUpdateClient client = StartedClient("http://127.0.0.1:" + FreePort() + "/UpdateService.asmx");
+			SolnoRaLiveUpdateClient client = StartedClient("http://127.0.0.1:" + ServerTests.FreePort() + "/UpdateService.asmx");
 			Exception error = Assert.ThrowsAny<Exception>(() => client.IsAlive());
 			Assert.False(string.IsNullOrEmpty(error.Message));
 		}

@@ -66,15 +66,6 @@ namespace SolnoRa.LiveUpdate.Tests
 			Assert.True(condition());
 		}
 
-		private static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
 		private static PendingResource Resource(string id, PendingResourceTypes type)
 		{
 			PendingResource resource = new PendingResource();
@@ -289,14 +280,14 @@ namespace SolnoRa.LiveUpdate.Tests
 			module.Version = "2.1.0.0";
 			UpdateService.CatalogServerProvider catalog = new UpdateService.CatalogServerProvider(Path.Combine(folder, "data"), new Dictionary<string, string> { { "mario", "segreto" } });
 			catalog.PublishUpdate("eBridge 2.1", package, note, product);
-			int servicePort = FreePort();
+			int servicePort = ServerTests.FreePort();
 			UpdateService.UpdateServiceHost host = new UpdateService.UpdateServiceHost(servicePort, catalog);
 			host.Start();
 			Settings settings = Settings.Read(Path.Combine(bin, "liveupdate.config"));
 			settings.Url = "http://127.0.0.1:" + servicePort + "/UpdateService.asmx";
 			settings.Username = "mario";
 			settings.SetPassword("segreto");
-			settings.Port = FreePort();
+			settings.Port = ServerTests.FreePort();
 			settings.StoragePath = Path.Combine(folder, "storage");
 			settings.ProviderSections["eBridge"]["ProductInformationPath"] = installed;
 			settings.Write();

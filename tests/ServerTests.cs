@@ -53,7 +53,7 @@ namespace SolnoRa.LiveUpdate.Tests
 			try { Directory.Delete(_folder, true); } catch { }
 		}
 
-		private static int FreePort()
+		internal static int FreePort()
 		{
 			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
