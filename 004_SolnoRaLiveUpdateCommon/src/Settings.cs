@@ -1,8 +1,4 @@
 using System;
-using System.IO;
-using System.Text;
-using System.Xml;
-using System.Xml.Serialization;
 using SolnoRa.Common;
 using SolnoRa.Common.Utils;
 
@@ -152,42 +148,16 @@ namespace SolnoRa.LiveUpdate.Common
 		/// </summary>
 		public static Settings Read(string path)
 		{
-			Settings settings = new Settings();
-			try
-			{
-				XmlSerializer serializer = new XmlSerializer(typeof(Settings));
-				XmlReaderSettings readerSettings = new XmlReaderSettings();
-				readerSettings.DtdProcessing = DtdProcessing.Prohibit;
-				readerSettings.XmlResolver = null;
-				readerSettings.CloseInput = true;
-				using (XmlReader reader = XmlReader.Create(new StreamReader(path, Encoding.UTF8), readerSettings))
-				{
-					settings = serializer.Deserialize(reader) as Settings;
-				}
-			}
-			catch
-			{
-			}
+			Settings settings = Misc.ReadXml(typeof(Settings), path) as Settings;
+			if (settings == null)
+				settings = new Settings();
 			settings._path = path;
 			return settings;
 		}
 
 		public bool Write()
 		{
-			bool ret = false;
-			try
-			{
-				XmlSerializer serializer = new XmlSerializer(typeof(Settings));
-				using (StreamWriter writer = new StreamWriter(_path, false, Encoding.UTF8))
-				{
-					serializer.Serialize(writer, this);
-				}
-				ret = true;
-			}
-			catch
-			{
-			}
-			return ret;
+			return Misc.WriteXml(this, _path);
 		}
 
 		#endregion

@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Text;
-using System.Xml;
-using System.Xml.Serialization;
 using SolnoRa.Common.Utils;
 
 namespace SolnoRa.LiveUpdate.Common
@@ -63,45 +60,26 @@ namespace SolnoRa.LiveUpdate.Common
 		/// </summary>
 		public static Storage Read(string path)
 		{
-			Storage storage = new Storage();
-			try
-			{
-				XmlSerializer serializer = new XmlSerializer(typeof(Storage));
-				XmlReaderSettings settings = new XmlReaderSettings();
-				settings.DtdProcessing = DtdProcessing.Prohibit;
-				settings.XmlResolver = null;
-				settings.CloseInput = true;
-				using (XmlReader reader = XmlReader.Create(new StreamReader(path, Encoding.UTF8), settings))
-				{
-					storage = serializer.Deserialize(reader) as Storage;
-				}
-			}
-			catch
-			{
-			}
+			Storage storage = Misc.ReadXml(typeof(Storage), path) as Storage;
+			if (storage == null)
+				storage = new Storage();
 			storage._fullPath = path;
 			return storage;
 		}
 
 		public bool Write()
 		{
-			bool ret = false;
 			try
 			{
-				XmlSerializer serializer = new XmlSerializer(typeof(Storage));
 				// Written as plain copies: the runtime stores its own PendingResource subclass here.
 				Storage copy = new Storage();
 				foreach (PendingResource resource in _resources) copy._resources.Add(resource.Clone());
-				using (StreamWriter writer = new StreamWriter(_fullPath, false, Encoding.UTF8))
-				{
-					serializer.Serialize(writer, copy);
-				}
-				ret = true;
+				return Misc.WriteXml(copy, _fullPath);
 			}
 			catch
 			{
+				return false;
 			}
-			return ret;
 		}
 
 		/// <summary>

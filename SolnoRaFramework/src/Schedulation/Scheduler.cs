@@ -1,9 +1,6 @@
 using System;
-using System.IO;
-using System.Text;
 using System.Threading;
-using System.Xml;
-using System.Xml.Serialization;
+using SolnoRa.Common.Utils;
 
 namespace SolnoRa.Runtime.Services.Schedulation
 {
@@ -53,42 +50,16 @@ namespace SolnoRa.Runtime.Services.Schedulation
 		/// </summary>
 		public static Scheduler Read(string path)
 		{
-			Scheduler scheduler = new Scheduler();
-			try
-			{
-				XmlSerializer serializer = new XmlSerializer(typeof(Scheduler));
-				XmlReaderSettings settings = new XmlReaderSettings();
-				settings.DtdProcessing = DtdProcessing.Prohibit;
-				settings.XmlResolver = null;
-				settings.CloseInput = true;
-				using (XmlReader reader = XmlReader.Create(new StreamReader(path, Encoding.UTF8), settings))
-				{
-					scheduler = serializer.Deserialize(reader) as Scheduler;
-				}
-			}
-			catch
-			{
-			}
+			Scheduler scheduler = Misc.ReadXml(typeof(Scheduler), path) as Scheduler;
+			if (scheduler == null)
+				scheduler = new Scheduler();
 			scheduler._path = path;
 			return scheduler;
 		}
 
 		public bool Write()
 		{
-			bool ret = false;
-			try
-			{
-				XmlSerializer serializer = new XmlSerializer(typeof(Scheduler));
-				using (StreamWriter writer = new StreamWriter(_path, false, Encoding.UTF8))
-				{
-					serializer.Serialize(writer, this);
-				}
-				ret = true;
-			}
-			catch
-			{
-			}
-			return ret;
+			return Misc.WriteXml(this, _path);
 		}
 
 		public void Start()

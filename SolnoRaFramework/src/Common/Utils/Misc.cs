@@ -1,12 +1,15 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
 
 namespace SolnoRa.Common.Utils
 {
 	/// <summary>
-	/// Small helpers shared by every part: debug trace, the stored-password encoding and the
-	/// network form of a path.
+	/// Small helpers shared by every part: debug trace, the stored-password encoding, the
+	/// network form of a path and the XML files the settings are kept in.
 	/// </summary>
 	public class Misc
 	{
@@ -48,6 +51,47 @@ namespace SolnoRa.Common.Utils
 		public static string GetNetworkPath(string path)
 		{
 			return path;
+		}
+
+		/// <summary>
+		/// The object of the given type kept in an XML file; null when the file is absent or unreadable.
+		/// </summary>
+		public static object ReadXml(Type type, string path)
+		{
+			try
+			{
+				XmlReaderSettings settings = new XmlReaderSettings();
+				settings.DtdProcessing = DtdProcessing.Prohibit;
+				settings.XmlResolver = null;
+				settings.CloseInput = true;
+				using (XmlReader reader = XmlReader.Create(new StreamReader(path, Encoding.UTF8), settings))
+				{
+					return new XmlSerializer(type).Deserialize(reader);
+				}
+			}
+			catch
+			{
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Writes the object as XML over the file; false on any failure.
+		/// </summary>
+		public static bool WriteXml(object item, string path)
+		{
+			try
+			{
+				using (StreamWriter writer = new StreamWriter(path, false, Encoding.UTF8))
+				{
+					new XmlSerializer(item.GetType()).Serialize(writer, item);
+				}
+				return true;
+			}
+			catch
+			{
+				return false;
+			}
 		}
 	}
 }
