@@ -180,6 +180,12 @@ namespace SolnoRa.LiveUpdate.Tests
 			{
 				Wait(() => File.Exists(Path.Combine(_folder, "CoreFxPipe_sealuserver")));
 				Wait(() => { try { new TcpClient("127.0.0.1", _port).Close(); return true; } catch { return false; } });
+				// a second /start finds the running server and ends at once
+				Process second = GarteviaLiveUpdate("/start");
+				bool ended = second.WaitForExit(10000);
+				if (!ended)
+					second.Kill();
+				Assert.True(ended);
 				GarteviaLiveUpdate("/stop").WaitForExit(20000);
 				Assert.True(server.WaitForExit(30000));
 			}

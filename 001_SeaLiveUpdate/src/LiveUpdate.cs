@@ -93,7 +93,7 @@ namespace SeaLiveUpdate
         private static bool StandAloneStart(LiveUpdate liveUpdateInstance)
         {
             // Returns false without starting anything when the named mutex already exists.
-            if (IsAlreadyRunning())
+            if (IsAlreadyRunning() || new Client(SERVER_NAME).ServerRunning)
             {
                 return false;   //Esiste già un'altra istanza in esecuzione
             }

@@ -265,6 +265,7 @@ namespace SeaLuManager
 				_ipcServer.Dispose();
 			}
 			catch{}
+			notifyIcon.Dispose();
 
 			// Under Mono Application.Exit raises Closing again on this form: unhooked first, so it runs once.
 			this.Closing -= new System.ComponentModel.CancelEventHandler(this.FormMain_Closing);
