@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Xml;
-using System.Xml.Serialization;
+using SolnoRa.Common.Utils;
 
 namespace SolnoRa.LiveUpdate.Common
 {
@@ -33,22 +31,7 @@ namespace SolnoRa.LiveUpdate.Common
 		/// </summary>
 		public static LiveUpdateProviderDefinition Read(string path)
 		{
-			LiveUpdateProviderDefinition definition = new LiveUpdateProviderDefinition();
-			try
-			{
-				XmlSerializer serializer = new XmlSerializer(typeof(LiveUpdateProviderDefinition));
-				XmlReaderSettings settings = new XmlReaderSettings();
-				settings.DtdProcessing = DtdProcessing.Prohibit;
-				settings.XmlResolver = null;
-				using (XmlReader reader = XmlReader.Create(path, settings))
-				{
-					definition = serializer.Deserialize(reader) as LiveUpdateProviderDefinition;
-				}
-			}
-			catch
-			{
-			}
-			return definition;
+			return Misc.ReadXml(typeof(LiveUpdateProviderDefinition), path) as LiveUpdateProviderDefinition ?? new LiveUpdateProviderDefinition();
 		}
 
 		/// <summary>

@@ -12,8 +12,6 @@ namespace SolnoRa.LiveUpdate.Common
 	public abstract class ProductProviderBase
 	{
 		private Section _options = null;
-		private bool _connectionState = false;
-		private string _serverMessage = string.Empty;
 
 		public abstract string Name { get; }
 		public abstract string Description { get; }
@@ -42,19 +40,6 @@ namespace SolnoRa.LiveUpdate.Common
 			get { return _options; }
 		}
 
-		/// <summary>
-		/// Whether the update service was reached at the last check, and why not.
-		/// </summary>
-		protected bool ConnectionState
-		{
-			get { return _connectionState; }
-		}
-
-		protected string ServerMessage
-		{
-			get { return _serverMessage; }
-		}
-
 		public void SetOptions(Section options)
 		{
 			_options = options;
@@ -63,12 +48,10 @@ namespace SolnoRa.LiveUpdate.Common
 
 		public void SetConnectionState(bool connected)
 		{
-			_connectionState = connected;
 		}
 
 		public void SetServerMessage(string message)
 		{
-			_serverMessage = message;
 		}
 	}
 

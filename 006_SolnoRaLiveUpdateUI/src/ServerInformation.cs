@@ -1,5 +1,4 @@
-using System.IO;
-using System.Xml.Serialization;
+using SolnoRa.Common.Utils;
 
 namespace SolnoRa.LiveUpdate.UI
 {
@@ -29,14 +28,7 @@ namespace SolnoRa.LiveUpdate.UI
 		/// </summary>
 		public static ServerInformation Read(string path)
 		{
-			ServerInformation info = new ServerInformation();
-			if (File.Exists(path))
-			{
-				using (StreamReader reader = new StreamReader(path))
-				{
-					info = (ServerInformation)new XmlSerializer(typeof(ServerInformation)).Deserialize(reader);
-				}
-			}
+			ServerInformation info = Misc.ReadXml(typeof(ServerInformation), path) as ServerInformation ?? new ServerInformation();
 			info._path = path;
 			return info;
 		}
@@ -46,10 +38,7 @@ namespace SolnoRa.LiveUpdate.UI
 		/// </summary>
 		public void Write()
 		{
-			using (StreamWriter writer = new StreamWriter(_path))
-			{
-				new XmlSerializer(typeof(ServerInformation)).Serialize(writer, this);
-			}
+			Misc.WriteXml(this, _path);
 		}
 	}
 }

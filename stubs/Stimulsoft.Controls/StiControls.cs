@@ -25,34 +25,29 @@ namespace Stimulsoft.Controls
 		public StiTabPage(string text) : base(text) { }
 
 		/// <summary>Menu shown on a right click of the page.</summary>
-		public ContextMenu TitleContextMenu { get { return ContextMenu; } set { ContextMenu = value; } }
+		public ContextMenu TitleContextMenu { set { ContextMenu = value; } }
 	}
 
 	public class StiPanel : Panel
 	{
 		public new StiBorderStyle BorderStyle
 		{
-			get { return base.BorderStyle == System.Windows.Forms.BorderStyle.None ? StiBorderStyle.None : StiBorderStyle.Flat; }
 			set { base.BorderStyle = value == StiBorderStyle.Flat ? System.Windows.Forms.BorderStyle.FixedSingle : System.Windows.Forms.BorderStyle.None; }
 		}
 	}
 
-	public class StiCheckBox : CheckBox
-	{
-		public bool Flat { get { return FlatStyle == FlatStyle.Flat; } set { FlatStyle = value ? FlatStyle.Flat : FlatStyle.Standard; } }
-	}
+	public class StiCheckBox : CheckBox { }
 
 	public class StiRadioButton : RadioButton
 	{
-		public bool Flat { get { return FlatStyle == FlatStyle.Flat; } set { FlatStyle = value ? FlatStyle.Flat : FlatStyle.Standard; } }
+		public bool Flat { set { FlatStyle = value ? FlatStyle.Flat : FlatStyle.Standard; } }
 	}
 
 	/// <summary>A container for tool buttons (dock it on top of the form).</summary>
 	public class StiToolBar : Panel { }
 
 	/// <summary>
-	/// A tool button: each click flips Pushed before Click is raised; a drop-down menu, when set,
-	/// opens under the button.
+	/// A tool button: each click flips Pushed before Click is raised.
 	/// </summary>
 	public class StiToolButton : Button
 	{
@@ -62,7 +57,6 @@ namespace Stimulsoft.Controls
 
 		public bool Draw3DButton
 		{
-			get { return FlatStyle != FlatStyle.Flat; }
 			set
 			{
 				FlatStyle = value ? FlatStyle.Standard : FlatStyle.Flat;
@@ -74,7 +68,6 @@ namespace Stimulsoft.Controls
 		{
 			Pushed = !Pushed;
 			base.OnClick(e);
-			if (DropDownMenu != null) DropDownMenu.Show(this, new Point(0, Height));
 		}
 	}
 
@@ -105,9 +98,5 @@ namespace Stimulsoft.Controls
 	}
 
 	/// <summary>Gives the form's menus their look; the plain WinForms menus need nothing more.</summary>
-	public class StiMenuProvider : Component
-	{
-		public StiMenuProvider() { }
-		public StiMenuProvider(IContainer container) { container.Add(this); }
-	}
+	public class StiMenuProvider : Component { }
 }

@@ -27,7 +27,6 @@ namespace UpdateService
 		/// </summary>
 		public string BaseUrl
 		{
-			get { return _baseUrl; }
 			set { _baseUrl = value; }
 		}
 

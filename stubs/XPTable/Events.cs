@@ -1,5 +1,5 @@
-// Stand-in for the XPTable library's cell events: each carries the cell and its column and row
-// index in the table.
+// Stand-in for the XPTable library's cell events: each carries the cell and its column index in
+// the table.
 using System;
 using XPTable.Models;
 
@@ -15,12 +15,10 @@ namespace XPTable.Events
 		{
 			Cell = cell;
 			Column = column;
-			Row = row;
 		}
 
 		public Cell Cell { get; private set; }
 		public int Column { get; private set; }
-		public int Row { get; private set; }
 	}
 
 	/// <summary>A button cell was clicked.</summary>

@@ -10,13 +10,9 @@ namespace XPTable.Models
 	#region Columns
 	public class Column
 	{
-		public Column() { Width = 75; Text = String.Empty; }
-
 		public string Text { get; set; }
 		public int Width { get; set; }
 		public string ToolTipText { get; set; }
-		/// <summary>A double click on a cell of an editable text column edits its text.</summary>
-		public bool Editable { get; set; }
 
 		/// <summary>The text a cell of this column shows.</summary>
 		internal virtual string GetText(Cell cell) { return cell.Text ?? String.Empty; }
@@ -26,8 +22,6 @@ namespace XPTable.Models
 
 	public class DateTimeColumn : Column
 	{
-		public DateTimeColumn() { Format = "g"; }
-
 		/// <summary>Format of the DateTime in the cell's Data; a null Data shows nothing.</summary>
 		public string Format { get; set; }
 
@@ -81,8 +75,6 @@ namespace XPTable.Models
 		}
 
 		protected override void InsertItem(int index, Column item) { base.InsertItem(index, item); Changed(); }
-		protected override void RemoveItem(int index) { base.RemoveItem(index); Changed(); }
-		protected override void ClearItems() { base.ClearItems(); Changed(); }
 
 		private void Changed() { if (_owner.Table != null) _owner.Table.Changed(); }
 	}
@@ -115,14 +107,6 @@ namespace XPTable.Models
 		{
 			base.InsertItem(index, item);
 			item.TableModel = _owner;
-			_owner.Changed();
-		}
-
-		protected override void RemoveItem(int index)
-		{
-			_owner.Selections.Remove(this[index]);
-			this[index].TableModel = null;
-			base.RemoveItem(index);
 			_owner.Changed();
 		}
 
@@ -190,11 +174,7 @@ namespace XPTable.Models
 		private bool _enabled = true;
 		private CellPadding _padding;
 
-		public Cell() { }
-		public Cell(string text) { _text = text; }
-
 		public Row Row { get; internal set; }
-		public object Tag { get; set; }
 		public string ToolTipText { get; set; }
 
 		public string Text { get { return _text; } set { _text = value; Changed(); } }
@@ -239,8 +219,6 @@ namespace XPTable.Models
 		public bool IsRowSelected(Row row) { return _rows.Contains(row); }
 
 		public void Clear() { _rows.Clear(); _owner.Changed(); }
-
-		internal void Remove(Row row) { _rows.Remove(row); }
 	}
 	#endregion
 }

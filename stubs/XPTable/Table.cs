@@ -14,10 +14,7 @@ namespace XPTable.Models
 		private TableModel _tableModel;
 		private ToolTip _toolTip = new ToolTip();
 		private string _toolTipText;
-		private Point _mouseDown;
-		private TextBox _editor;
-		private Cell _editCell;
-		private int _editColumn;
+		private const int HeaderHeight = 20, RowHeight = 20;
 
 		public event CellButtonEventHandler CellButtonClicked;
 		public event CellCheckBoxEventHandler CellCheckChanged;
@@ -29,11 +26,6 @@ namespace XPTable.Models
 				ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
 			BackColor = SystemColors.Window;
 			AutoScroll = true;
-			HeaderRenderer = new HeaderRenderer();
-			HeaderHeight = 20;
-			RowHeight = 20;
-			SelectionBackColor = UnfocusedSelectionBackColor = SystemColors.Highlight;
-			SelectionForeColor = UnfocusedSelectionForeColor = SystemColors.HighlightText;
 		}
 
 		#region Properties
@@ -61,9 +53,7 @@ namespace XPTable.Models
 			}
 		}
 
-		public HeaderRenderer HeaderRenderer { get; set; }
-		public int HeaderHeight { get; set; }
-		public int RowHeight { get; set; }
+		public GradientHeaderRenderer HeaderRenderer { get; set; }
 		public Color SelectionBackColor { get; set; }
 		public Color SelectionForeColor { get; set; }
 		public Color UnfocusedSelectionBackColor { get; set; }
@@ -189,9 +179,7 @@ namespace XPTable.Models
 
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
-			EndEdit(true);
 			Focus();
-			_mouseDown = e.Location;
 			int row, column;
 			HitTest(e.Location, out row, out column);
 			if (row >= 0) _tableModel.Selections.SelectCells(row, 0, row, _columnModel.Columns.Count - 1);
@@ -215,15 +203,6 @@ namespace XPTable.Models
 			}
 		}
 
-		protected override void OnDoubleClick(EventArgs e)
-		{
-			int row, column;
-			Cell cell = HitTest(_mouseDown, out row, out column);
-			if (cell != null && cell.Enabled && _columnModel.Columns[column] is TextColumn && _columnModel.Columns[column].Editable)
-				BeginEdit(cell, row, column);
-			base.OnDoubleClick(e);
-		}
-
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
@@ -235,45 +214,6 @@ namespace XPTable.Models
 				_toolTipText = text;
 				_toolTip.SetToolTip(this, text);
 			}
-		}
-		#endregion
-
-		#region Editing
-		private void BeginEdit(Cell cell, int row, int column)
-		{
-			int x = AutoScrollPosition.X;
-			for (int c = 0; c < column; c++) x += _columnModel.Columns[c].Width;
-			_editCell = cell;
-			_editColumn = column;
-			_editor = new TextBox();
-			_editor.Text = cell.Text;
-			_editor.Bounds = new Rectangle(x, AutoScrollPosition.Y + HeaderHeight + row * RowHeight, _columnModel.Columns[column].Width, RowHeight);
-			_editor.Leave += delegate { EndEdit(true); };
-			_editor.KeyDown += delegate(object sender, KeyEventArgs e)
-			{
-				if (e.KeyCode != Keys.Enter && e.KeyCode != Keys.Escape) return;
-				EndEdit(e.KeyCode == Keys.Enter);
-				Focus();
-			};
-			Controls.Add(_editor);
-			_editor.Focus();
-		}
-
-		/// <summary>Ends an edit: when accepted, EditingStopped may still cancel the new text.</summary>
-		private void EndEdit(bool accept)
-		{
-			TextBox editor = _editor;
-			if (editor == null) return;
-			_editor = null;
-			Cell cell = _editCell;
-			if (accept)
-			{
-				CellEditEventArgs e = new CellEditEventArgs(cell, _editColumn, cell.Row == null ? -1 : cell.Row.Index);
-				if (EditingStopped != null) EditingStopped(this, e);
-				if (!e.Cancel) cell.Text = editor.Text;
-			}
-			Controls.Remove(editor);
-			editor.Dispose();
 		}
 		#endregion
 	}

@@ -1,6 +1,5 @@
 using System;
-using System.IO;
-using System.Xml.Serialization;
+using SolnoRa.Common.Utils;
 using SolnoRa.LiveUpdate.Common;
 using SolnoRa.LiveUpdate.Common.UI;
 using SolnoRa.Runtime.Services.Schedulation;
@@ -57,15 +56,7 @@ namespace SolnoRa.LiveUpdate.Client.ProductProviders
         /// </summary>
         public override ProductInformation GetInformation()
         {
-            try
-            {
-                using (StreamReader _reader = new StreamReader(ProductInformationPath))
-                    return (ProductInformation)new XmlSerializer(typeof(ProductInformation)).Deserialize(_reader);
-            }
-            catch
-            {
-                return null;
-            }
+            return Misc.ReadXml(typeof(ProductInformation), ProductInformationPath) as ProductInformation;
         }
 
         protected override void OnSettingOptions()

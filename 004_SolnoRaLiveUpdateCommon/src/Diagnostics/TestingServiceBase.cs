@@ -12,11 +12,6 @@ namespace SolnoRa.LiveUpdate.Common.Diagnostics
 	{
 		private Settings _configuration;
 
-		/// <summary>
-		/// Raised with the result of a test started by BeginTest.
-		/// </summary>
-		public event TestingServiceEventHandler TestComplete;
-
 		protected TestingServiceBase(Settings configuration)
 		{
 			_configuration = configuration;
@@ -56,12 +51,7 @@ namespace SolnoRa.LiveUpdate.Common.Diagnostics
 
 		public void BeginTest()
 		{
-			new Thread(delegate()
-			{
-				TestingServiceEventArgs e = ExecuteTest();
-				if (TestComplete != null)
-					TestComplete(this, e);
-			}).Start();
+			new Thread(delegate() { ExecuteTest(); }).Start();
 		}
 
 		public void BeginResolve()

@@ -6,7 +6,7 @@ namespace SolnoRa.LiveUpdate.Common.UI
 	/// <summary>
 	/// Tab of the control panel with a product's options (its provider's Section). Subclasses
 	/// show ProviderSection in Redraw, follow Active/IsConnected/IsLocalhost in EnableDisable and
-	/// raise Accepted when the section was changed, Error and Message to tell the user.
+	/// raise Accepted when the section was changed.
 	/// </summary>
 	public class ProductOptionPanel : UserControl
 	{
@@ -70,18 +70,6 @@ namespace SolnoRa.LiveUpdate.Common.UI
 
 		public virtual void EnableDisable()
 		{
-		}
-
-		protected void OnError(string message)
-		{
-			if (Error != null)
-				Error(this, message);
-		}
-
-		protected void OnMessage(string message)
-		{
-			if (Message != null)
-				Message(this, message);
 		}
 
 		protected void OnAccepted()

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using System.Xml;
 using System.Xml.Serialization;
 
 namespace SolnoRa.Common.Utils
@@ -60,11 +59,7 @@ namespace SolnoRa.Common.Utils
 		{
 			try
 			{
-				XmlReaderSettings settings = new XmlReaderSettings();
-				settings.DtdProcessing = DtdProcessing.Prohibit;
-				settings.XmlResolver = null;
-				settings.CloseInput = true;
-				using (XmlReader reader = XmlReader.Create(new StreamReader(path, Encoding.UTF8), settings))
+				using (StreamReader reader = new StreamReader(path, Encoding.UTF8))
 				{
 					return new XmlSerializer(type).Deserialize(reader);
 				}
