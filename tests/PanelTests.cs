@@ -62,7 +62,10 @@ namespace SolnoRa.LiveUpdate.Tests
 		private static void Wait(Func<bool> condition)
 		{
 			for (int i = 0; i < 300 && !condition(); i++)
+			{
+				Application.DoEvents();
 				Thread.Sleep(100);
+			}
 			Assert.True(condition());
 		}
 
@@ -73,6 +76,22 @@ namespace SolnoRa.LiveUpdate.Tests
 			resource.Type = type;
 			resource.Contents = new ProductInformation("eBridge", "eBridge");
 			return resource;
+		}
+
+		// Opens the panel as the tray does (modal, through the application), runs the jobs in it, closes it.
+		private static void ShowPanel(LiveUpdateApplication app, Action<LiveUpdateForm> jobs)
+		{
+			Exception failure = null;
+			EventHandler idle = null;
+			Application.Idle += idle = delegate
+			{
+				Application.Idle -= idle;
+				LiveUpdateForm form = (LiveUpdateForm)app.CurrentForm;
+				try { Unlock(form); jobs(form); } catch (Exception e) { failure = e; }
+				form.Close();
+			};
+			app.ShowConsole();
+			if (failure != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
 		}
 
 		private static void Unlock(LiveUpdateForm form)
@@ -300,9 +319,8 @@ namespace SolnoRa.LiveUpdate.Tests
 				app.ServerInformation.Port = settings.Port;
 				app.Start();
 				Wait(() => app.IsConnected && !app.LiveUpdateClient.Authenticating && app.ServerState.AvailableResources.Count == 2);
-				using (LiveUpdateForm form = new LiveUpdateForm(app))
+				ShowPanel(app, form =>
 				{
-					Unlock(form);
 					// check now: the wait ends with the search; the update is listed, its document not
 					Call(form, "DoVerify");
 					Assert.Equal("eBridge 2.1", Field<TableModel>(form, "tmAvailableUpdates").Rows.Cast<Row>().Single().Cells[0].Text);
@@ -310,14 +328,21 @@ namespace SolnoRa.LiveUpdate.Tests
 					finder.Cells[0].Checked = true;
 					Call(form, "tableScheduler_CellCheckChanged", form, new CellCheckBoxEventArgs(finder.Cells[0], 0, finder.Index));
 					Wait(() => server.LiveUpdateManager.Scheduler.SystemTasks["::RESOURCEFINDER_TASK::"].Activated);
+				});
+				// a panel opened again follows the server like the first
+				ShowPanel(app, form =>
+				{
 					// download all, confirmed: package and document reach the storage
 					Assert.Equal(1, Answering(() => Call(form, "DoDownload")));
 					TableModel storage = Field<TableModel>(form, "tmStorage");
 					Wait(() => app.ServerState.StorageResources.Count == 2 && storage.Rows.Count == 1);
 					Func<int, CellButtonEventArgs> click = column => new CellButtonEventArgs(storage.Rows[0].Cells[column], column, 0);
 					string id = ((PendingResource)click(0).Cell.Row.Tag).Id;
-					// the document is prepared for a viewer (none here: the panel says so)
+					// the document is prepared and handed to a viewer (where one is installed, it finds no display and ends)
+					string display = Environment.GetEnvironmentVariable("DISPLAY");
+					Environment.SetEnvironmentVariable("DISPLAY", ":999");
 					Answering(() => Call(form, "tableStorage_CellButtonClicked", form, click(5)));
+					Environment.SetEnvironmentVariable("DISPLAY", display);
 					Assert.Single(Directory.GetFiles(Path.Combine(Path.GetTempPath(), "Gartevia Live Update Documents"), "nota.pdf", SearchOption.AllDirectories));
 					Cell canInstall = click(10).Cell;
 					canInstall.Checked = false;
@@ -331,7 +356,7 @@ namespace SolnoRa.LiveUpdate.Tests
 					string file = server.LiveUpdateManager.Storage.Resources[id].FullPath;
 					Assert.Equal(1, Answering(() => Call(form, "tableStorage_CellButtonClicked", form, click(7))));
 					Wait(() => app.ServerState.StorageResources[id] == null && !File.Exists(file));
-				}
+				});
 			}
 			finally
 			{

@@ -41,6 +41,8 @@ namespace SolnoRa.LiveUpdate.Runtime
 				if(File.Exists(path))
 				{
 					ProcessStartInfo psi = new ProcessStartInfo(path, arguments);
+					// Mono's shell execute does not hand a document to the desktop's opener: xdg-open does.
+					if (Environment.OSVersion.Platform == PlatformID.Unix) psi = new ProcessStartInfo("xdg-open", "\"" + path + "\"");
 					psi.Verb = "open";
 
 					Process pc = Process.Start(psi);

@@ -8,6 +8,7 @@ using SolnoRa.Runtime.Services.Schedulation;
 
 using SolnoRa.LiveUpdate.Runtime;
 using SolnoRa.LiveUpdate.Common;
+using SolnoRa.LiveUpdate.Common.Diagnostics;
 
 using SolnoRa.LiveUpdate.Common.UI;
 
@@ -211,6 +212,8 @@ namespace SolnoRa.LiveUpdate.UI
 		}
 		#endregion
 		#region Gestori eventi toolbar diagnostica
+		private TestingServiceReport _diagnosticReport;
+
 		private void toolDiagnostica_Click(object sender, System.EventArgs e)
 		{
 			// The wait form is closed by the diagnostic report event, which matches on the
@@ -222,6 +225,7 @@ namespace SolnoRa.LiveUpdate.UI
 				_formWait.Description = "Esecuzione diagnostica in corso...";
 				_formWait.Motivation = "diagnostic";
 				_application.ShowDialog(_formWait);
+				ShowDiagnosticReport();
 			}
 			catch 
 			{
@@ -232,7 +236,8 @@ namespace SolnoRa.LiveUpdate.UI
 		private void LiveUpdateClient_DiagnosticReport(object sender, LiveUpdateClientDiagnosticEventArgs e)
 		{
 			// Only a wait form opened for diagnostics is closed here, so another pending operation
-			// keeps its dialog.
+			// keeps its dialog; the click that opened it shows the report.
+			_diagnosticReport = e.Report;
 			if (_formWait != null && _formWait.Motivation == "diagnostic")
 			{
 				try
@@ -242,6 +247,22 @@ namespace SolnoRa.LiveUpdate.UI
 				catch {}
 				_formWait = null;
 			}
+			else
+				this.BeginInvoke(new MethodInvoker(ShowDiagnosticReport));
+		}
+
+		/// <summary>
+		/// Shows the last diagnostic report, on the form's thread once the wait form has closed.
+		/// </summary>
+		private void ShowDiagnosticReport()
+		{
+			if (_diagnosticReport == null) return;
+			string[] results = { "-", "superato", "non superato", "interrotto" };
+			string text = string.Empty;
+			foreach (TestingServiceReportItem item in _diagnosticReport.Items)
+				text += item.Description + ": " + results[(int)item.Result] + (item.ErrorMessage.Length > 0 ? " (" + item.ErrorMessage + ")" : "") + "\r\n";
+			_diagnosticReport = null;
+			_application.Information(text);
 		}
 
 		private void LiveUpdateClient_InstalledResourcesUpdate(object sender, LiveUpdateClientEventArgs e)

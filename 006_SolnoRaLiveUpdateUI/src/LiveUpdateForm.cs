@@ -263,8 +263,8 @@ private System.Windows.Forms.Label label6;
 			// below, since they all go through _application.LiveUpdateClient.
 			_application = application;
 
-			// These handlers stay attached for the client's lifetime; Dispose never detaches them,
-			// so the client keeps a reference to this form after it closes.
+			// These handlers stay attached until Dispose detaches them, so a closed form is never
+			// called by the shared client.
 			_application.LiveUpdateClient.Update								+= new LiveUpdateClientEventHandler(LiveUpdateClient_Update);
 			_application.LiveUpdateClient.Error									+= new LiveUpdateClientErrorEventHandler(LiveUpdateClient_Error); 
 			_application.LiveUpdateClient.ResourceUpdate						+= new LiveUpdateClientResourceEventHandler(LiveUpdateClient_ResourceUpdate);
@@ -338,6 +338,22 @@ private System.Windows.Forms.Label label6;
 				if (components != null) 
 				{
 					components.Dispose();
+				}
+				if (_application != null)
+				{
+					_application.LiveUpdateClient.Update								-= new LiveUpdateClientEventHandler(LiveUpdateClient_Update);
+					_application.LiveUpdateClient.Error									-= new LiveUpdateClientErrorEventHandler(LiveUpdateClient_Error); 
+					_application.LiveUpdateClient.ResourceUpdate						-= new LiveUpdateClientResourceEventHandler(LiveUpdateClient_ResourceUpdate);
+					_application.LiveUpdateClient.Connected								-= new LiveUpdateClientEventHandler(LiveUpdateClient_Connected);
+					_application.LiveUpdateClient.Disconnected							-= new LiveUpdateClientEventHandler(LiveUpdateClient_Disconnected);
+					_application.LiveUpdateClient.TaskComplete							-= new LiveUpdateClientTaskEventHandler(LiveUpdateClient_TaskComplete);
+					_application.LiveUpdateClient.TaskError								-= new LiveUpdateClientTaskEventHandler(LiveUpdateClient_TaskError);
+					_application.LiveUpdateClient.NewResources                          -= new LiveUpdateClientResourcesEventHandler(LiveUpdateClient_NewResources);
+					_application.LiveUpdateClient.ServerUpdate                          -= new LiveUpdateClientResourceEventHandler(LiveUpdateClient_ServerUpdate);
+					_application.LiveUpdateClient.DownloadComplete                      -= new LiveUpdateClientResourceEventHandler(LiveUpdateClient_DownloadComplete);
+					_application.LiveUpdateClient.DownloadError							-= new LiveUpdateClientResourceEventHandler(LiveUpdateClient_DownloadError);
+					_application.LiveUpdateClient.DiagnosticReport						-= new LiveUpdateClientDiagnosticEventHandler(LiveUpdateClient_DiagnosticReport);
+					_application.LiveUpdateClient.InstalledResourcesUpdate				-= new LiveUpdateClientEventHandler(LiveUpdateClient_InstalledResourcesUpdate);
 				}
 			}
 			base.Dispose( disposing );

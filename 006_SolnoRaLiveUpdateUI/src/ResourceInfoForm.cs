@@ -24,7 +24,7 @@ namespace SolnoRa.LiveUpdate.UI
 			AddDetail("Versione", resource.Version);
 			AddDetail("Dimensione", (resource.Size / 1024).ToString("0") + " KB");
 			if (resource.Contents != null)
-				AddDetail("Prodotto", resource.Contents.Description);
+				AddDetail("Prodotto", resource.Contents.Name);
 			AddDetail("Installabile", resource.CanInstall ? "Sì" : "No");
 			AddDetail("Installato", application.ServerState.InstalledResources[resource.Id] != null ? "Sì" : "No");
 

@@ -37,15 +37,24 @@ namespace SolnoRa.LiveUpdate.Common.UI
 			_closing = true;
 			if (!this.IsHandleCreated) return;
 			if (this.InvokeRequired)
-				this.BeginInvoke(new MethodInvoker(base.Close));
+				this.BeginInvoke(new MethodInvoker(End));
 			else
-				base.Close();
+				End();
 		}
 
 		protected override void OnShown(EventArgs e)
 		{
 			base.OnShown(e);
-			if (_closing) base.Close();
+			if (_closing) End();
+		}
+
+		/// <summary>
+		/// A modal dialog ends by its result: Mono ignores Close for it while another modal form is active.
+		/// </summary>
+		private void End()
+		{
+			if (!this.Modal) base.Close();
+			else if (this.DialogResult == DialogResult.None) this.DialogResult = DialogResult.Cancel;
 		}
 
 		protected override void OnFormClosed(FormClosedEventArgs e)
