@@ -53,13 +53,16 @@ namespace SolnoRa.LiveUpdate.Tests
 			try { Directory.Delete(_folder, true); } catch { }
 		}
 
+		private static readonly HashSet<int> Given = new HashSet<int>();
+
+		// A port free now and never handed out before in this run, so two servers never share one.
 		internal static int FreePort()
 		{
 			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
-			return port;
+			return Given.Add(port) ? port : FreePort();
 		}
 
 		private static ProductInformation Product(string name, string module, string version)
