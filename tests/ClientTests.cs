@@ -151,6 +151,9 @@ namespace SolnoRa.LiveUpdate.Tests
 			PendingResourceLocation location = client.RequestResourceLocation(Account("segreto"), package.Id, package.Url);
 			Assert.Equal(new[] { "mario", "segreto", "http://127.0.0.1:" + new Uri(_url).Port + "/files/" + package.Id + "/fix.zip" },
 				new[] { location.Username, location.Password, location.Url });
+			// a URL that carries no account is kept whole, with an empty one
+			PendingResourceLocation open = client.RequestResourceLocation(Account("segreto"), "x", "http://127.0.0.1/a@b/fix.zip");
+			Assert.Equal(new[] { "", "", "http://127.0.0.1/a@b/fix.zip" }, new[] { open.Username, open.Password, open.Url });
 
 			string target = Path.Combine(_folder, "scaricato.zip");
 			ManualResetEvent transferred = new ManualResetEvent(false);

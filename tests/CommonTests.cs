@@ -126,14 +126,17 @@ namespace SolnoRa.LiveUpdate.Tests
 		{
 			PendingResourceCollection resources = new PendingResourceCollection();
 			DateTime day = new DateTime(2020, 1, 1);
-			foreach (string id in new string[] { "b", "a", "c" })
+			foreach (string id in new string[] { "c", "a", "b" })
 			{
 				PendingResource resource = resources.Add(new PendingResource());
 				resource.Id = id;
 				resource.ReleaseDate = id == "c" ? day.AddDays(-1) : day;
+				resource.UseNetwork = true;
 			}
 			resources.Sort(PendingResourceSortBy.Date, PendingResourceSortOrder.Descending);
 			Assert.Equal("b a c", resources[0].Id + " " + resources[1].Id + " " + resources[2].Id);
+			// the sorted copies still read from the network storage
+			Assert.True(resources[0].UseNetwork && resources[2].UseNetwork);
 		}
 
 		[Fact]
@@ -142,7 +145,7 @@ namespace SolnoRa.LiveUpdate.Tests
 			CatalogProvider provider = new CatalogProvider();
 			provider.PublishUpdate("nuova", "p1.zip", "", Product("M", "1.2", "1.0"));
 			provider.PublishUpdate("superata", "p2.zip", "", Product("M", "1.1", "1.0"));
-			provider.PublishInstallation("modulo nuovo", "n.zip", "", Product("N", "2.0.0.0", ""));
+			provider.PublishInstallation("modulo nuovo", "n.zip", "", Product("N", "2.0.0", ""));
 			provider.PublishInstallation("non installazione", "n2.zip", "", Product("O", "2.1", ""));
 			PendingResource document = provider.Catalog.Add(new PendingResource());
 			document.Id = "doc";

@@ -42,6 +42,7 @@ namespace SolnoRa.LiveUpdate.Tests
 			settings.Username = "mario";
 			settings.SetPassword("segreto");
 			settings.Port = _port;
+			settings.MakeInstallable = true;
 			settings.StoragePath = Path.Combine(_folder, "storage");
 			settings.ProviderSections["eBridge"]["ProductInformationPath"] = installed;
 			settings.Write();
@@ -153,6 +154,42 @@ namespace SolnoRa.LiveUpdate.Tests
 		}
 
 		[Fact]
+		public void ADownloadedSelfUpdateIsNotLaunchedWhenDownloadsAreNotInstallable()
+		{
+			Settings settings = Settings.Read(Path.Combine(Bin, "liveupdate.config"));
+			settings.MakeInstallable = false;
+			settings.Write();
+			LiveUpdateServer server = new LiveUpdateServer();
+			bool launched = false;
+			server.LiveUpdateManager.Updating += delegate { launched = true; };
+			server.Start();
+			LiveUpdateClient client = new LiveUpdateClient();
+			PendingResourceCollection found = null;
+			PendingResource completed = null;
+			client.NewResources += delegate(object sender, LiveUpdateClientResourcesEventArgs e) { found = e.Resources; };
+			client.DownloadComplete += delegate(object sender, LiveUpdateClientResourceEventArgs e) { completed = e.Resource; };
+			try
+			{
+				client.Connect("localhost", _port);
+				Wait(() => client.IsConnected && !client.Authenticating && client.ServerState.Settings.Username == "mario");
+				_catalog.PublishInstallation("LiveUpdate 1.4", FileWith("lu14.exe", "setup"), null, Product("LiveUpdate", "LIVEUPDATE", "1.4.0.0"));
+				client.Request(client.ServerState.Tasks["::RESOURCEFINDER_TASK::"], TaskRequests.Execute);
+				Wait(() => found != null && found.Count == 1);
+				client.Request(found[0], ResourceRequests.Download);
+				Wait(() => completed != null);
+				Assert.False(completed.CanInstall || launched);
+			}
+			finally
+			{
+				client.Disconnect();
+				server.Stop();
+				server.Dispose();
+				settings.MakeInstallable = true;
+				settings.Write();
+			}
+		}
+
+		[Fact]
 		public void StoredPackagesAreInstalledInstallableOrTheNextSelfUpdate()
 		{
 			LiveUpdateServer server = new LiveUpdateServer();
@@ -191,6 +228,16 @@ namespace SolnoRa.LiveUpdate.Tests
 				Assert.True(ended);
 				GarteviaLiveUpdate("/stop").WaitForExit(20000);
 				Assert.True(server.WaitForExit(30000));
+
+				// with its port taken the server keeps retrying its start, and /stop still ends it
+				File.Delete(Path.Combine(_folder, "CoreFxPipe_sealuserver"));
+				TcpListener taken = new TcpListener(IPAddress.Any, _port);
+				taken.Start();
+				server = GarteviaLiveUpdate("/start");
+				Wait(() => File.Exists(Path.Combine(_folder, "CoreFxPipe_sealuserver")));
+				GarteviaLiveUpdate("/stop").WaitForExit(20000);
+				Assert.True(server.WaitForExit(30000));
+				taken.Stop();
 			}
 			finally
 			{

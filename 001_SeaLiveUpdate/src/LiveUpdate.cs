@@ -211,18 +211,18 @@ namespace SeaLiveUpdate
 
         private void InnerStart()
         {
+            // Created unsignaled before either thread starts, so the IPC loop of a standalone start
+            // sees it, and the start thread's WaitOne blocks until InnerStop calls Set.
+            _event = new ManualResetEvent(false);
             _ta = new Thread(new ThreadStart(starting));
             _ta.Start();
         }
 
         private void starting()
         {
-            // Starts unsignaled, so WaitOne below blocks until InnerStop calls Set.
-            _event = new ManualResetEvent(true);
-            _event.Reset();
-            // Retries every 2 seconds until Start succeeds. Any exception from construction or
-            // Start is swallowed and retried.
-            while (_event != null)
+            // Retries every 2 seconds until Start succeeds or a stop has set the event. Any
+            // exception from construction or Start is swallowed and retried.
+            while (_event != null && !_event.WaitOne(0))
             {
                 try
                 {

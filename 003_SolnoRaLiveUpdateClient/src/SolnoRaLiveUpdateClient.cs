@@ -154,10 +154,10 @@ namespace SolnoRa.LiveUpdate.Client
             _resource.Id = id;
 
             Uri _uri = new Uri(url);
-            _resource.Url = _uri.OriginalString.Replace(_uri.UserInfo + "@", String.Empty);
+            _resource.Url = (_uri.UserInfo.Length > 0) ? _uri.OriginalString.Replace(_uri.UserInfo + "@", String.Empty) : url;
             string[] _logins = _uri.UserInfo.Split(':');
             _resource.Username = _logins[0];
-            _resource.Password = _logins[1];
+            _resource.Password = _logins.Length > 1 ? _logins[1] : String.Empty;
             return _resource;
         }
 
@@ -248,7 +248,7 @@ namespace SolnoRa.LiveUpdate.Client
                         _liveupdate.Proxy = WebProxy.GetDefaultProxy();
                         break;
                     case SolnoRa.Common.ProxySettingsConnectionTypes.NoProxy:
-                        _liveupdate.Proxy = WebProxy.GetDefaultProxy();
+                        _liveupdate.Proxy = new WebProxy();
                         break;
                     case SolnoRa.Common.ProxySettingsConnectionTypes.Proxy:
                         _proxy = new WebProxy(Proxy.Proxys[0].ToString());

@@ -248,7 +248,7 @@ namespace SolnoRa.LiveUpdate.Common
 			try
 			{
 				version1 = new Version(v1);
-				isInstallation = (version1.Minor==0 && version1.Revision==0);
+				isInstallation = (version1.Minor==0 && version1.Revision<=0);
 			}
 			catch{}
 			

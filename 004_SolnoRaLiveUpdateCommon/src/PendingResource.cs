@@ -70,6 +70,7 @@ namespace SolnoRa.LiveUpdate.Common
 			resource.Type = this.Type;
 			resource.AssociatedResourceId = this.AssociatedResourceId;
 			resource.AssociatedName = this.AssociatedName;
+			resource.UseNetwork = this.UseNetwork;
 			
 			
 			resource.Contents.Name = this.Contents.Name;

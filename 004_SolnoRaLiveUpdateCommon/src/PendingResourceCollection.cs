@@ -105,12 +105,11 @@ namespace SolnoRa.LiveUpdate.Common
 		}
 
 		/// <summary>
-		/// Rebuilds the list from clones ordered by the comparer. Clones that the comparer reports
-		/// as equal keys fail to add and are dropped, so equal dates can shrink the list.
+		/// Rebuilds the list from clones ordered by the comparer; every item is kept.
 		/// </summary>
 		public void Sort(PendingResourceSortBy sort, PendingResourceSortOrder order)
 		{
-			ListDictionary collection = new ListDictionary(new PendingResourceComparer(sort,order));
+			ArrayList collection = new ArrayList();
 
 			PendingResource item;
 			foreach (PendingResource resource in this)
@@ -118,14 +117,15 @@ namespace SolnoRa.LiveUpdate.Common
 				item = resource.Clone();
 				try
 				{
-					collection.Add(item,item);
+					collection.Add(item);
 				}
 				catch(Exception){}
 			}
+			collection.Sort(new PendingResourceComparer(sort,order));
 				
 			this.Clear();
 
-			foreach (PendingResource resource in collection.Values)
+			foreach (PendingResource resource in collection)
 			{
 				this.Add(resource);
 			}

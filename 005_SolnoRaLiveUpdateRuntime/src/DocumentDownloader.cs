@@ -45,8 +45,8 @@ namespace SolnoRa.LiveUpdate.Runtime
 					if (Environment.OSVersion.Platform == PlatformID.Unix) psi = new ProcessStartInfo("xdg-open", "\"" + path + "\"");
 					psi.Verb = "open";
 
-					Process pc = Process.Start(psi);
-					pc.WaitForExit();
+					using (Process pc = Process.Start(psi))
+						if (pc != null) pc.WaitForExit(); // null: a running viewer took the document
 				}
 			}
 			catch( Exception )

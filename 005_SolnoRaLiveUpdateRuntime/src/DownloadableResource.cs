@@ -134,7 +134,7 @@ namespace SolnoRa.LiveUpdate.Runtime
 						}
 					}
 				}
-				else
+				else if (location != null)
 				{
 					Misc.WriteDebug("DownloadableResource::resume", "job.SetCredential");
 					job.SetCredential(location.Username, location.Password);

@@ -141,6 +141,8 @@ namespace SolnoRa.LiveUpdate.Runtime {
 			_hostname = hostname;
 			_port = port;
 			ConnectClient();
+			if (_tryConnecting != null)
+				_tryConnecting.Dispose();
 			_tryConnecting = new Timer(new TimerCallback(try_connection), null, 60000, 60000);
 		}
 
@@ -247,6 +249,8 @@ namespace SolnoRa.LiveUpdate.Runtime {
 			_isConnected = connected;
 			if(_isConnected) {
 				_authenticating = true;
+				if(_timer != null)
+					_timer.Dispose();
 				_timer = new Timer(new TimerCallback(TryAuthenticating), null, 0, 0);
 				OnConnected(new LiveUpdateClientEventArgs());
 			}
@@ -347,6 +351,7 @@ namespace SolnoRa.LiveUpdate.Runtime {
 		/// </summary>
 		protected override void Dispose(bool disposing) {
 			if(disposing) {
+				Disconnect();
 				if (components != null) {
 					components.Dispose();
 				}

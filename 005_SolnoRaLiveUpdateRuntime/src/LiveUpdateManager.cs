@@ -650,24 +650,30 @@ namespace SolnoRa.LiveUpdate.Runtime
             if (resource != null)
             {
                 // This flag is a plain bool with no lock, so it only keeps out calls that arrive
-                // after it is set. It is reset after the installer is disposed and is skipped if
-                // Prepare or Launch throws, which would leave it set.
+                // after it is set. It is reset after the installer is disposed, also when Prepare
+                // or Launch throws.
                 if (!_isUpdating)
                 {
                     _isUpdating = true;
-                    if (this.IsLiveUpdate(resource.Contents))
+                    try
                     {
-                        using (LiveUpdateInstaller _installer = new LiveUpdateInstaller(resource))
+                        if (this.IsLiveUpdate(resource.Contents))
                         {
-                            if (_installer.Prepare())
+                            using (LiveUpdateInstaller _installer = new LiveUpdateInstaller(resource))
                             {
-                                this.OnUpdating(this, new LiveUpdateResourceEventArgs(resource));
-                                _installer.Launch();
-                                _aggiorna = true;
+                                if (_installer.Prepare())
+                                {
+                                    this.OnUpdating(this, new LiveUpdateResourceEventArgs(resource));
+                                    _installer.Launch();
+                                    _aggiorna = true;
+                                }
                             }
                         }
                     }
-                    _isUpdating = false;
+                    finally
+                    {
+                        _isUpdating = false;
+                    }
                 }
             }
             return _aggiorna;
@@ -879,7 +885,7 @@ namespace SolnoRa.LiveUpdate.Runtime
                 {
                     case PendingResourceTypes.Installation:
                     case PendingResourceTypes.Update:
-                        this.LaunchLiveUpdateUpdates(_resource);
+                        if (this.IsLiveUpdate(_resource.Contents) && this.NextUpdate(Version) == _resource) this.LaunchLiveUpdateUpdates(_resource);
                         if (this.Settings.StorageCleanAfterDownload)
                             this.Storage.Clean();
                         break;

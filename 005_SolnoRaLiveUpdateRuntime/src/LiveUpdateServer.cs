@@ -115,15 +115,16 @@ namespace SolnoRa.LiveUpdate.Runtime
 			// Stop all clients
 			Misc.WriteDebug("LiveUpdateServer.Stop", "Disconnecting clients");
 
-			for (int i = _clients.Count - 1; i >= 0; i--)
-			{
-				try
+			if (_clients != null)
+				for (int i = _clients.Count - 1; i >= 0; i--)
 				{
-					if (_clients[i] != null)
-						_clients[i].Stop();
+					try
+					{
+						if (_clients[i] != null)
+							_clients[i].Stop();
+					}
+					catch{}
 				}
-				catch{}
-			}
 			_clients = null;
 
 			// Wait for abort listening
@@ -181,6 +182,8 @@ namespace SolnoRa.LiveUpdate.Runtime
 		{
 			if( disposing )
 			{
+				if (_isStarted)
+					Stop();
 				if (components != null) 
 				{
 					components.Dispose();

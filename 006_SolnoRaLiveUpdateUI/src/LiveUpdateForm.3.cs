@@ -253,8 +253,8 @@ namespace SolnoRa.LiveUpdate.UI
 								{
 									// Builds the save dialog filter from the resource. For
 									// example, Description "Patch" with Name "a.zip" gives "Patch
-									// (.zip)|.zip".
-									dialog.Filter = string.Format("{0} ({1})|{1}", resource.Description, Path.GetExtension(resource.Name));
+									// (*.zip)|*.zip".
+									dialog.Filter = string.Format("{0} (*{1})|*{1}", resource.Description, Path.GetExtension(resource.Name));
 									dialog.FileName = resource.Name;
 									if (dialog.ShowDialog(this) == DialogResult.OK)
 									{

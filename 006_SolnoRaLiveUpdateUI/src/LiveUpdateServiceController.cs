@@ -101,8 +101,8 @@ namespace SolnoRa.LiveUpdate.UI
 				{
 					string	exePath = System.IO.Path.Combine( LiveUpdateEnvironment.Istance.ServerFolder ,"GarteviaLiveUpdate.exe" );
 
-					System.Diagnostics.Process.Start( exePath, "/start" );
-					System.Threading.Thread.Sleep( 3000 );
+					using( System.Diagnostics.Process.Start( exePath, "/start" ) )
+						System.Threading.Thread.Sleep( 3000 );
 				}
 			}
 		}

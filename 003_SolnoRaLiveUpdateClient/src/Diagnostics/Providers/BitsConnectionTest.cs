@@ -72,8 +72,9 @@ namespace SolnoRa.LiveUpdate.Client.Diagnostics.Providers
                 _job.Error += new SolnoRa.Runtime.Services.BITS.JobErrorEventHandler(job_Error);
                 _job.AddFile("http://downloads.velmora.example/downloads/testliveupdate.zip", _testfile);
                 _job.ResumeJob();
-                // The outcome depends only on _failed, not on whether this wait timed out.
-                _event.WaitOne(new System.TimeSpan(0, 2, 0), true);
+                // A wait that times out with no handler fired counts as failed.
+                if (!_event.WaitOne(new System.TimeSpan(0, 2, 0), true))
+                    _failed = true;
                 // The event is closed and set to null here, so handlers that fire later see null
                 // and skip Set.
                 _event.Close();

@@ -38,7 +38,7 @@ namespace SolnoRa.LiveUpdate.Client.Diagnostics.Providers
                     _proxy = WebProxy.GetDefaultProxy();
                     break;
                 case SolnoRa.Common.ProxySettingsConnectionTypes.NoProxy:
-                    _proxy = WebProxy.GetDefaultProxy();
+                    _proxy = new WebProxy();
                     break;
                 case SolnoRa.Common.ProxySettingsConnectionTypes.Proxy:
                     _proxy = new WebProxy(Configuration.Proxy.Proxys[0].ToString());
