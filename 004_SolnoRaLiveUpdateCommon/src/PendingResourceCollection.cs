@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Specialized;
 using SolnoRa.LiveUpdate.Common;
 
 namespace SolnoRa.LiveUpdate.Common
@@ -111,15 +110,9 @@ namespace SolnoRa.LiveUpdate.Common
 		{
 			ArrayList collection = new ArrayList();
 
-			PendingResource item;
 			foreach (PendingResource resource in this)
 			{
-				item = resource.Clone();
-				try
-				{
-					collection.Add(item);
-				}
-				catch(Exception){}
+				collection.Add(resource.Clone());
 			}
 			collection.Sort(new PendingResourceComparer(sort,order));
 				
