@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using SolnoRa.LiveUpdate.Common;
 
 namespace SolnoRa.LiveUpdate.Common
@@ -110,9 +111,15 @@ namespace SolnoRa.LiveUpdate.Common
 		{
 			ArrayList collection = new ArrayList();
 
+			PendingResource item;
 			foreach (PendingResource resource in this)
 			{
-				collection.Add(resource.Clone());
+				item = resource.Clone();
+				try
+				{
+					collection.Add(item);
+				}
+				catch(Exception){}
 			}
 			collection.Sort(new PendingResourceComparer(sort,order));
 				
