@@ -758,7 +758,7 @@ namespace SolnoRa.LiveUpdate.Runtime {
 			try {
 				if(File.Exists(path)) {
 					ProcessStartInfo info = new ProcessStartInfo(path, arguments);
-					Process pr = Process.Start(info);
+					using(Process pr = Process.Start(info)) {}
 				}
 			}
 			catch {}

@@ -60,7 +60,8 @@ namespace SolnoRa.LiveUpdate.Runtime
         {
             if( disposing )
             {
-                _resourceFinder.Dispose();
+                if (_checkUpdate != null) _checkUpdate.Dispose();
+                if (_resourceFinder != null) _resourceFinder.Dispose();
                 if (components != null) 
                 {
                     components.Dispose();
