@@ -40,7 +40,7 @@ namespace SolnoRa.LiveUpdate.Tests
 					Application.DoEvents();
 					Thread.Sleep(20);
 				}
-				Assert.Equal(MessageCode.AnyFilesDelete, received);
+				Assert.Equal(MessageCode.StopService, received);
 				Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
 
 				server.Dispose();

@@ -32,8 +32,8 @@ namespace SeaLiveUpdate
         private Server _ipcServer;
         private static Mutex mutex;
         private ManualResetEvent _event = null;
-        private Thread _ta = null;
-        private Thread _tb = null;
+        private Thread _startThread = null;
+        private Thread _ipcThread = null;
 
         public LiveUpdate(bool standAloneExecution)
             : this()
@@ -104,8 +104,8 @@ namespace SeaLiveUpdate
 
         private void StartIpcServer()
         {
-            _tb = new Thread(new ThreadStart(IpcServer));
-            _tb.Start();
+            _ipcThread = new Thread(new ThreadStart(IpcServer));
+            _ipcThread.Start();
         }
 
         private void IpcServer()
@@ -140,9 +140,8 @@ namespace SeaLiveUpdate
             // If no standalone server is listening, /stop does nothing.
             if (client.ServerRunning)
             {
-                // The standalone server treats AnyFilesDelete as its stop request.
-                Message messageTask = new Message(MessageCode.AnyFilesDelete);
-                client.SendMessage(messageTask);                
+                Message stopMessage = new Message(MessageCode.StopService);
+                client.SendMessage(stopMessage);                
             }
         }
 
@@ -214,8 +213,8 @@ namespace SeaLiveUpdate
             // Created unsignaled before either thread starts, so the IPC loop of a standalone start
             // sees it, and the start thread's WaitOne blocks until InnerStop calls Set.
             _event = new ManualResetEvent(false);
-            _ta = new Thread(new ThreadStart(starting));
-            _ta.Start();
+            _startThread = new Thread(new ThreadStart(starting));
+            _startThread.Start();
         }
 
         private void starting()
@@ -289,7 +288,7 @@ namespace SeaLiveUpdate
         {
             switch (e.Message.Code)
             {
-                case MessageCode.AnyFilesDelete:
+                case MessageCode.StopService:
                     // This is the only code handled. Any other message code is ignored.
                     InnerStop();
                     break;

@@ -378,11 +378,11 @@ namespace SeaLuManager
 			{
 				// The stack trace is logged only when this variable parses to 1. Any error here is
 				// swallowed so the handler never throws.
-				string  a = Environment.GetEnvironmentVariable("SEADEUG");
-				if (a!=null)
+				string debugSetting = Environment.GetEnvironmentVariable("SEADEUG");
+				if (debugSetting!=null)
 				{
-					int aa = int.Parse(a);
-					if (aa == 1)
+					int debugLevel = int.Parse(debugSetting);
+					if (debugLevel == 1)
 					{
 						using (System.IO.StreamWriter w = new System.IO.StreamWriter(@"c:\liveupdate.log", true))
 						{

@@ -7,12 +7,9 @@ namespace SolnoRa.Common.IPC
 	/// </summary>
 	public enum MessageCode
 	{
-		AnyFilesDelete,
+		StopService,
 		Close,
-		ProcessStart,
-		// The standalone update server stops on AnyFilesDelete: the service controller's stop
-		// request is the same message.
-		StopService = AnyFilesDelete
+		ProcessStart
 	}
 
 	public class Message
