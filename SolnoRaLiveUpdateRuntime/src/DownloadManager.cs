@@ -51,18 +51,18 @@ namespace SolnoRa.LiveUpdate.Runtime
 				}
 			}
 
-			if (_update.Scheduler.SystemTasks["::DOWNLOADMANAGER_TASK::"] == null)
+			if (_update.Scheduler.SystemTasks[DownloadTask.TASK_ID] == null)
 			{
 				try
 				{
-					SolnoRa.Runtime.Services.Schedulation.Task device = _update.Scheduler.SystemTasks.Add(new SolnoRa.Runtime.Services.Schedulation.Task());
-					device.Id = DownloadTask.TASK_ID;
-					device.Description = "Download aggiornamenti";
-					device.Note = "Operazione di sistema";
-					device.Mode = TaskStartModes.Time;
-					device.Date = new DateTime(2006,6,13,14,0,0,0);
+					SolnoRa.Runtime.Services.Schedulation.Task task = _update.Scheduler.SystemTasks.Add(new SolnoRa.Runtime.Services.Schedulation.Task());
+					task.Id = DownloadTask.TASK_ID;
+					task.Description = "Download aggiornamenti";
+					task.Note = "Operazione di sistema";
+					task.Mode = TaskStartModes.Time;
+					task.Date = new DateTime(2006,6,13,14,0,0,0);
 
-					device.StartImmediatly = false;
+					task.StartImmediatly = false;
 
 					_update.Scheduler.Write();
 				}
@@ -272,7 +272,7 @@ namespace SolnoRa.LiveUpdate.Runtime
 						OnRefresh( new DownloadEventArgs(jobInfo) );
 						break;
 					case JobState.Transferring:
-						OnDownloadProgress( new DownloadProgressEventArgs(jobInfo, (long)job.Files()[0].Progress.BytesTransferred, (long)job.Files()[0].Progress.BytesTotal) );
+						OnDownloadProgress( new DownloadProgressEventArgs(jobInfo, job.Files()[0].Progress.BytesTransferred, job.Files()[0].Progress.BytesTotal) );
 						break;
 					case JobState.Cancelled:
 							Misc.WriteDebug("job_Change", "job cancelled '" + jobInfo.Url + "' : " + jobInfo.ErrorDescription);

@@ -54,11 +54,11 @@ namespace SolnoRa.LiveUpdate.Runtime
 			{
 				JobInformation toRet = null;
 
-				foreach(JobInformation ln in this)
+				foreach(JobInformation job in this)
 				{
-					if ( ln.Id == id)
+					if ( job.Id == id)
 					{
-						toRet = ln;
+						toRet = job;
 						break;
 					}
 				}

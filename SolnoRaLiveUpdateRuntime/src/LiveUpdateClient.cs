@@ -87,9 +87,9 @@ namespace SolnoRa.LiveUpdate.Runtime {
 			// carica definizione provider configurati
 			_providerdef = LiveUpdateProviderDefinition.Read(AppPath(@"provider.config"));
 			// legge collezione provider configurati
-			LiveUpdateClientProvider collection = _providerdef.CreateProvider(AppPath(), string.Empty);
+			LiveUpdateClientProvider clientProvider = _providerdef.CreateProvider(AppPath(), string.Empty);
 			// aggiunge i provider alla collezione dei provider generale
-			foreach(ProductProviderBase provider in collection.Providers)
+			foreach(ProductProviderBase provider in clientProvider.Providers)
 				_products.Add(provider);
 		}
 
@@ -106,9 +106,7 @@ namespace SolnoRa.LiveUpdate.Runtime {
 		/// </summary>
 		/// <returns>puntatore a stringa col path</returns>
 		public String AppPath(string path) {
-			String pth = string.Empty;
-
-			pth = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+			String pth = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
 			return System.IO.Path.Combine(pth, path);
 		}
@@ -443,7 +441,7 @@ namespace SolnoRa.LiveUpdate.Runtime {
 				try {
 					// imposta la risorsa per l'installazione
 					resource.UseNetwork = true;
-					// avvia il processo di installazione dell\'aggiornamento
+					// avvia il processo di installazione dell'aggiornamento
 					using(LiveUpdateInstaller install = new LiveUpdateInstaller(resource)) {
 						if(install.Prepare()) {
 							install.Launch();
@@ -454,7 +452,7 @@ namespace SolnoRa.LiveUpdate.Runtime {
 					}
 				}
 				catch(Exception ex) {
-					// ERRORE: durante l\'installazione dell\'aggiornamento
+					// ERRORE: durante l'installazione dell'aggiornamento
 					OnError(new LiveUpdateClientErrorEventArgs("Si è verificato un errore in fase di installazione dell\'aggiornamento.\r\nErrore: " + ex.Message));
 				}
 			}

@@ -358,8 +358,7 @@ namespace SolnoRa.LiveUpdate.Runtime
 
         public string AppPath(string path)
         {
-            string _path = string.Empty;
-            _path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            string _path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             return Path.Combine(_path, path);
         }
 
@@ -786,10 +785,10 @@ namespace SolnoRa.LiveUpdate.Runtime
         private void _resourceFinder_AvailableUpdates(object sender, ResourceFinderEventArgs e)
         {
             this.Storage.Refresh();
-            PendingResourceCollection _newonly = new PendingResourceCollection();
+            PendingResourceCollection _previouslyAvailable = new PendingResourceCollection();
             foreach (PendingResource _r in this.AvailableResources)
             {
-                if (this.Storage.Resources[_r.Id] == null) _newonly.Add(_r);
+                if (this.Storage.Resources[_r.Id] == null) _previouslyAvailable.Add(_r);
             }
 
             // Clearing assumes Start has already created _lastAvailableResources, otherwise this
@@ -810,7 +809,7 @@ namespace SolnoRa.LiveUpdate.Runtime
                             new DownloadableResource(this, _resource);
 
                         this.Status.Resources.Add(_new);
-                        if (_newonly[_resource.Id] == null) this.LastAvailableResources.Add(_new);
+                        if (_previouslyAvailable[_resource.Id] == null) this.LastAvailableResources.Add(_new);
                     }
                 }
                 catch

@@ -40,7 +40,7 @@ namespace SolnoRa.LiveUpdate.Runtime
 
 		public LiveUpdateServer(System.ComponentModel.IContainer container)
 		{
-			container.Add((IComponent)this);
+			container.Add(this);
 
 			InitializeComponent();
 

@@ -47,10 +47,10 @@ namespace SolnoRa.LiveUpdate.Runtime
 
 			_update = update;
 
-			if (_update.Scheduler.SystemTasks["::RESOURCEFINDER_TASK::"] == null)
+			if (_update.Scheduler.SystemTasks[ResourceFinderTask.TASK_ID] == null)
 			{
 				Task task = _update.Scheduler.SystemTasks.Add(new Task());
-				task.Id = "::RESOURCEFINDER_TASK::";
+				task.Id = ResourceFinderTask.TASK_ID;
 				task.Description = "Verifica aggiornamenti disponibili";
 				task.Note = "Operazione di sistema";
 				task.Mode = TaskStartModes.CustomDays;
@@ -128,7 +128,7 @@ namespace SolnoRa.LiveUpdate.Runtime
 		/// <param name="password">Password account</param>
 		public void Start(string url, string username, string password)
 		{
-			_task = _update.Scheduler.SystemTasks["::RESOURCEFINDER_TASK::"];
+			_task = _update.Scheduler.SystemTasks[ResourceFinderTask.TASK_ID];
 			
 			switch (_state)
 			{

@@ -23,16 +23,16 @@ namespace SolnoRa.LiveUpdate.Runtime
 			{
 				XmlSerializer xs = new XmlSerializer(type);
 
-				using (MemoryStream fs = new MemoryStream())
+				using (MemoryStream stream = new MemoryStream())
 				{
-					StreamWriter sw = new StreamWriter(fs, Encoding.UTF8);
+					StreamWriter sw = new StreamWriter(stream, Encoding.UTF8);
 
 					sw.Write(data);
 					sw.Flush();
 
-					fs.Seek(0, SeekOrigin.Begin);
+					stream.Seek(0, SeekOrigin.Begin);
 					
-					StreamReader sr = new StreamReader(fs, Encoding.UTF8);
+					StreamReader sr = new StreamReader(stream, Encoding.UTF8);
 
 					XmlReaderSettings xrs = new XmlReaderSettings();
 					xrs.DtdProcessing = DtdProcessing.Prohibit;
