@@ -47,16 +47,16 @@ namespace SolnoRa.LiveUpdate.Common
 			if(IsAlive())
 			{
 				PendingResourceCollection resources = new PendingResourceCollection();
-				PendingResource installationResource = new PendingResource();
-				installationResource.Name = StoragePath(patch);
-				installationResource.AssociatedName = StoragePath(note);
-				installationResource.Description = description;
-				installationResource.Id = Guid.NewGuid().ToString();
-				installationResource.ReleaseId = product.Id;
-				installationResource.Type = PendingResourceTypes.Update;
-				installationResource.ReleaseDate = DateTime.Now;
-				installationResource.Contents = product;
-				resources.Add(installationResource);
+				PendingResource updateResource = new PendingResource();
+				updateResource.Name = StoragePath(patch);
+				updateResource.AssociatedName = StoragePath(note);
+				updateResource.Description = description;
+				updateResource.Id = Guid.NewGuid().ToString();
+				updateResource.ReleaseId = product.Id;
+				updateResource.Type = PendingResourceTypes.Update;
+				updateResource.ReleaseDate = DateTime.Now;
+				updateResource.Contents = product;
+				resources.Add(updateResource);
 				PublishUpdates(resources);
 			}
 
@@ -91,30 +91,30 @@ namespace SolnoRa.LiveUpdate.Common
 		/// </summary>
 		public PendingResourceCollection GetAvailableUpdates(Credential credential, UserInformation info)
 		{
-			PendingResourceCollection DA = new PendingResourceCollection();
+			PendingResourceCollection available = new PendingResourceCollection();
 
 			if(IsAlive())
 			{
 				
-				PendingResourceCollection DisponibiliModuli = RequestAvailableUpdate(credential);
+				PendingResourceCollection published = RequestAvailableUpdate(credential);
 
-				foreach(PendingResource x in DisponibiliModuli)
+				foreach(PendingResource resource in published)
 				{
-					switch(x.Type)
+					switch(resource.Type)
 					{
 						case PendingResourceTypes.Update:
 						case PendingResourceTypes.Installation:
-							if(x.Contents!=null && IsValid(x))
+							if(resource.Contents!=null && IsValid(resource))
 							{
-								WriteDebug(credential.Username + " Trovata : " + x.Description);
+								WriteDebug(credential.Username + " Trovata : " + resource.Description);
 								// Looks up the installed product by the package's product name; a
 								// missing product makes CanUpdate return false.
-								if(CanUpdate(x, info.InstalledProducts[x.Contents.Name]))
+								if(CanUpdate(resource, info.InstalledProducts[resource.Contents.Name]))
 								{
-									DA.Add(x);
-									if (DisponibiliModuli[x.AssociatedResourceId]!=null)
+									available.Add(resource);
+									if (published[resource.AssociatedResourceId]!=null)
 									{
-										DA.Add(DisponibiliModuli[x.AssociatedResourceId]);
+										available.Add(published[resource.AssociatedResourceId]);
 									}
 								}
 							}
@@ -127,12 +127,12 @@ namespace SolnoRa.LiveUpdate.Common
 				throw new Exception("Le credenziali fornite non sono valide per l'accesso a questo servizio.");
 			}
 
-			if(DA!=null && DA.Count>0)
+			if(available!=null && available.Count>0)
 			{
-				LogRequestAvailableUpdate(credential, DA);
+				LogRequestAvailableUpdate(credential, available);
 			}
 			
-			return DA;
+			return available;
 		}
 
 		/// <summary>
@@ -146,9 +146,7 @@ namespace SolnoRa.LiveUpdate.Common
 			
 			try
 			{
-				ProductInformation prod = product;
-
-				if(prod!=null)
+				if(product!=null)
 				{
 					ModuleCollection patchModules = patch.Contents.GetModules();
 					ModuleCollection productModules = product.GetModules();

@@ -77,11 +77,10 @@ namespace SolnoRa.LiveUpdate.Common
 			resource.Contents.Description = this.Contents.Description;
 			// Clearing first keeps repeated copies from appending duplicate product lines.
 			resource.Contents.ProductLines.Clear();
-			ProductLine productLine,productLineNew;
-			Module o;
-			foreach (ProductLine p in this.Contents.ProductLines)
+			ProductLine productLineNew;
+			Module module;
+			foreach (ProductLine productLine in this.Contents.ProductLines)
 			{
-				productLine = p;
 				productLineNew = new ProductLine();
 
 				productLineNew.Name = productLine.Name;
@@ -89,13 +88,13 @@ namespace SolnoRa.LiveUpdate.Common
 
 				foreach (Module m in productLine.Modules)
 				{
-					o = new Module();
-					o.Description = m.Description;
-					o.Name = m.Name;
-					o.Version = m.Version;
-                    o.MinimumVersion = m.MinimumVersion;
+					module = new Module();
+					module.Description = m.Description;
+					module.Name = m.Name;
+					module.Version = m.Version;
+                    module.MinimumVersion = m.MinimumVersion;
 
-					productLineNew.Modules.Add(o);
+					productLineNew.Modules.Add(module);
 				}
 
 				resource.Contents.ProductLines.Add(productLineNew);

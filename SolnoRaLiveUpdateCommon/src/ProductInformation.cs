@@ -47,9 +47,9 @@ namespace SolnoRa.LiveUpdate.Common
 		{
 			ModuleCollection collection = new ModuleCollection();
 			
-			foreach (ProductLine product in ProductLines)
+			foreach (ProductLine productLine in ProductLines)
 			{
-				foreach(Module module in product.Modules)
+				foreach(Module module in productLine.Modules)
 				{
 					collection.Add(module);
 				}
