@@ -62,27 +62,27 @@ namespace SolnoRa.LiveUpdate.Client
             _liveupdate.CustomerCredentialsValue.Code = credential.Username;
             _liveupdate.CustomerCredentialsValue.Password = credential.Password;
 
-            List<localhost.ClientStatus> _liveupdates = new List<localhost.ClientStatus>();
+            List<localhost.ClientStatus> _statuses = new List<localhost.ClientStatus>();
             foreach (ProductInformation _info in userinfo.InstalledProducts)
             {
                 localhost.ClientStatus _status = new localhost.ClientStatus();
                 _status.ProductCode = _info.Name;
 
-                List<localhost.Module> _liveupdatemodules = new List<localhost.Module>();
+                List<localhost.Module> _statusModules = new List<localhost.Module>();
                 foreach (Module _module in _info.GetModules())
                 {
-                    localhost.Module _liveupdatemodule = new localhost.Module();
-                    _liveupdatemodule.Code = _module.Name;
-                    _liveupdatemodule.Version = _module.Version;
-                    _liveupdatemodules.Add(_liveupdatemodule);
+                    localhost.Module _statusModule = new localhost.Module();
+                    _statusModule.Code = _module.Name;
+                    _statusModule.Version = _module.Version;
+                    _statusModules.Add(_statusModule);
                 }
-                _status.Modules = _liveupdatemodules.ToArray();
+                _status.Modules = _statusModules.ToArray();
 
-                _liveupdates.Add(_status);
+                _statuses.Add(_status);
             }
 
             PendingResourceCollection _resources = new PendingResourceCollection();
-            foreach (localhost.UpdateInfo _update in _liveupdate.GetUpdates(_liveupdates.ToArray()))
+            foreach (localhost.UpdateInfo _update in _liveupdate.GetUpdates(_statuses.ToArray()))
             {
                 PendingResource _resource = new PendingResource();
                 _resource.Description = _update.Description;
@@ -91,9 +91,9 @@ namespace SolnoRa.LiveUpdate.Client
                 _resource.Name = getResourceName(_update.PackageUrl);
                 _resource.Id = _update.ReleaseCode;
                 _resource.ReleaseDate = _update.ReleaseDate;
-                _resource.Size = (decimal)_update.Size;
-                // Only module packages become upgrades; every other package type is reported as a
-                // patch.
+                _resource.Size = _update.Size;
+                // Only module packages become installations; every other package type is reported as
+                // an update.
                 _resource.Type = (_update.PackageType == Common.LiveUpdateTypes.Module) ? PendingResourceTypes.Installation : PendingResourceTypes.Update;
                 _resource.Url = _update.PackageUrl;
                 _resource.Contents = new ProductInformation();
@@ -102,12 +102,12 @@ namespace SolnoRa.LiveUpdate.Client
                 // Each updated module goes under the first installed product line that holds a
                 // module of the same name, and takes that module's description. Modules that no
                 // installed line holds are left out of Contents.
-                foreach (localhost.ModuleOut _liveupdatemodule in _update.Modules)
+                foreach (localhost.ModuleOut _updateModule in _update.Modules)
                 {
                     Module _module = new Module();
-                    _module.Name = _liveupdatemodule.Code;
-                    _module.Version = _liveupdatemodule.Version;
-                    _module.MinimumVersion = _liveupdatemodule.MinVersion;
+                    _module.Name = _updateModule.Code;
+                    _module.Version = _updateModule.Version;
+                    _module.MinimumVersion = _updateModule.MinVersion;
 
                     foreach (Common.ProductLine _productLine in userinfo.InstalledProducts[_update.ProductCode].ProductLines)
                     {
@@ -251,7 +251,7 @@ namespace SolnoRa.LiveUpdate.Client
                         _liveupdate.Proxy = new WebProxy();
                         break;
                     case SolnoRa.Common.ProxySettingsConnectionTypes.Proxy:
-                        _proxy = new WebProxy(Proxy.Proxys[0].ToString());
+                        _proxy = new WebProxy(Proxy.Proxys[0]);
                         switch (Proxy.AuthenticationType)
                         {
                             case SolnoRa.Common.ProxySettingsAuthenticationTypes.Basic:

@@ -366,7 +366,7 @@ namespace SolnoRa.Runtime.Services.BITS
 			if (settings.ConnectionType == ProxySettingsConnectionTypes.NoProxy)
 				return null;
 
-			WebProxy proxy = new WebProxy(settings.Proxys[0].ToString());
+			WebProxy proxy = new WebProxy(settings.Proxys[0]);
 			int slash = settings.Username == null ? -1 : settings.Username.IndexOf('\\');
 			switch (settings.AuthenticationType)
 			{

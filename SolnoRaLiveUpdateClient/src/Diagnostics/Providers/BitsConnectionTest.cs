@@ -22,7 +22,7 @@ namespace SolnoRa.LiveUpdate.Client.Diagnostics.Providers
 
         public override string Name
         {
-            get { return "StorageTest"; }
+            get { return "BitsConnectionTest"; }
         }
 
         public override string Description

@@ -41,7 +41,7 @@ namespace SolnoRa.LiveUpdate.Client.Diagnostics.Providers
                     _proxy = new WebProxy();
                     break;
                 case SolnoRa.Common.ProxySettingsConnectionTypes.Proxy:
-                    _proxy = new WebProxy(Configuration.Proxy.Proxys[0].ToString());
+                    _proxy = new WebProxy(Configuration.Proxy.Proxys[0]);
                     switch (Configuration.Proxy.AuthenticationType)
                     {
                         case SolnoRa.Common.ProxySettingsAuthenticationTypes.Basic:
