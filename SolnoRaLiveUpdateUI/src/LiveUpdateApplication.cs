@@ -256,10 +256,9 @@ namespace SolnoRa.LiveUpdate.UI {
         /// Restituisce il path dell'applicazione
         /// </summary>
         public string AppPath(string path) {
-            string curDir = string.Empty;
             // The base directory is the folder of the executing assembly, not the process working
             // directory, so the paths stay the same wherever the program is launched from.
-            curDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            string curDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             return Path.Combine(curDir, path);
         }
 

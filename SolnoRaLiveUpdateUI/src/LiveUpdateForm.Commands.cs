@@ -20,32 +20,32 @@ namespace SolnoRa.LiveUpdate.UI
 	/// </summary>
 	public partial class LiveUpdateForm : LiveUpdateFormBase
 	{
-		#region Gestori Eventi men?vis.cs
+		#region Gestori Eventi menu contestuale storage
 		private void contextStorage_Popup(object sender, System.EventArgs e)
 		{
-			XPTable.Models.Row ci = null;
+			XPTable.Models.Row row = null;
 			if (tmStorage.Selections.SelectedItems.Length > 0)
 			{
-				ci = tmStorage.Selections.SelectedItems[0];
+				row = tmStorage.Selections.SelectedItems[0];
 			}
 
 			// Only the first selected row is considered; with no selection every item in this menu
 			// is disabled.
-			mnuStorageInfo.Enabled = ci != null && _application.IsConnected;
-			mnuStorageDelete.Enabled = Active && ci != null && _application.IsConnected;
+			mnuStorageInfo.Enabled = row != null && _application.IsConnected;
+			mnuStorageDelete.Enabled = Active && row != null && _application.IsConnected;
 			// Install does not require a connection, only that the client reports the pending
 			// resource as installable.
-			mnuStorageInstall.Enabled = Active && ci != null && _application.LiveUpdateClient.CanInstall((ci.Tag as PendingResource));
+			mnuStorageInstall.Enabled = Active && row != null && _application.LiveUpdateClient.CanInstall((row.Tag as PendingResource));
 			// Documentation is offered if the associated resource is listed among available
 			// resources while connected, or among storage resources when active, even if
 			// disconnected.
-			mnuStorageDocument.Enabled = Active && ci != null
+			mnuStorageDocument.Enabled = Active && row != null
 				&& (_application.IsConnected 
-				    && _application.ServerState.AvailableResources[(ci.Tag as PendingResource).AssociatedResourceId] != null
-				    ||  Active && _application.ServerState.StorageResources[(ci.Tag as PendingResource).AssociatedResourceId] != null);
+				    && _application.ServerState.AvailableResources[(row.Tag as PendingResource).AssociatedResourceId] != null
+				    ||  Active && _application.ServerState.StorageResources[(row.Tag as PendingResource).AssociatedResourceId] != null);
 		}
 		#endregion
-		#region Gestori Eventi LiveUpdateForm.cs
+		#region Gestori Eventi LiveUpdateForm
 		private delegate void UpdateDelegate();
 
 		/// <summary>
@@ -73,7 +73,7 @@ namespace SolnoRa.LiveUpdate.UI
 		}
 
 		#endregion
-		#region Gestori Evento mnuGuida.cs
+		#region Gestori Evento mnuHelp
 		/// <summary>
 		/// Failures opening the help file are swallowed so a missing help path never breaks the
 		/// panel.
@@ -90,13 +90,13 @@ namespace SolnoRa.LiveUpdate.UI
 		}
 
 		#endregion
-		#region Gestori Eventi statBar.cs
+		#region Gestori Eventi statBar
 		private void statBar_PanelClick(object sender, System.Windows.Forms.StatusBarPanelClickEventArgs e)
 		{
 		}
 
 		#endregion
-		#region Gestori Eventi toolbar.cs
+		#region Gestori Eventi toolbar
 		private void toolDownload_Click(object sender, System.EventArgs e)
 		{
             DoDownload();
@@ -134,7 +134,7 @@ namespace SolnoRa.LiveUpdate.UI
 		}
 		#endregion
 
-		#region Gestori Eventi mnuDownload.cs
+		#region Gestori Eventi mnuDownload
 		private void mnuDownload_Click(object sender, System.EventArgs e)
 		{
 			toolDownload_Click(sender, e);
@@ -142,18 +142,18 @@ namespace SolnoRa.LiveUpdate.UI
 
 		#endregion
 
-		#region Gestori Eventi tableAvailableUpdates.cs
+		#region Gestori Eventi tableAvailableUpdates
 		/// <summary>
 		/// Cancelling every edit keeps the available updates table read-only.
 		/// </summary>
 		private void tableAvailableUpdates_EditingStopped(object sender, XPTable.Events.CellEditEventArgs e)
 		{
-			// il contenuto della casella non potr?essere modificato
+			// il contenuto della casella non potrà essere modificato
 			e.Cancel = true;
 		}
 		#endregion
 
-		#region Gestori Evento cmdChangeServer.cs
+		#region Gestori Evento cmdChangeServer
 		private void cmdChangeServer_Click(object sender, System.EventArgs e)
 		{
 			_application.ShowServerSelection();
@@ -164,7 +164,7 @@ namespace SolnoRa.LiveUpdate.UI
 		}
 		#endregion
 
-		#region Gestori Evento btnProxy.cs
+		#region Gestori Evento cmdProxy
 		private void cmdProxy_Click(object sender, System.EventArgs e)
 		{
 			if (Active)
@@ -182,7 +182,7 @@ namespace SolnoRa.LiveUpdate.UI
 		}
 		#endregion
 
-		#region Gestori eventi menu Aggiornamenti.cs
+		#region Gestori eventi menu Aggiornamenti
 		private void mnuAUAbort_Click(object sender, System.EventArgs e)
 		{
 			// Determina l'elemento da verificare
@@ -191,13 +191,13 @@ namespace SolnoRa.LiveUpdate.UI
 				XPTable.Models.Row item = tmAvailableUpdates.Selections.SelectedItems[0];
 				// Simulates a click on the first cell's button with the abort action code, reusing
 				// the table's button handler.
-				XPTable.Events.CellButtonEventArgs ce = new XPTable.Events.CellButtonEventArgs(item.Cells[0], 9, item.Index);
+				XPTable.Events.CellButtonEventArgs ce = new XPTable.Events.CellButtonEventArgs(item.Cells[0], AvailableUpdatesColumns.ActionCancel, item.Index);
 				tableAvailableUpdates_CellButtonClicked(sender, ce);
 			}
 		}
 		#endregion
 
-		#region Gestori eventi menu Contesto in modalit'View.cs
+		#region Gestori eventi menu Contesto in modalità View
 		private void mnuExportResource_Click(object sender, System.EventArgs e)
 		{
 			/* Determina l'elemento da scaricare */
@@ -206,7 +206,7 @@ namespace SolnoRa.LiveUpdate.UI
 				XPTable.Models.Row item = tmStorage.Selections.SelectedItems[0];
 				// Same approach as the abort menu: the export action is routed through the storage
 				// table's button handler.
-				XPTable.Events.CellButtonEventArgs ce = new XPTable.Events.CellButtonEventArgs(item.Cells[0], 6, item.Index);
+				XPTable.Events.CellButtonEventArgs ce = new XPTable.Events.CellButtonEventArgs(item.Cells[0], StorageColumns.ActionExport, item.Index);
 				tableStorage_CellButtonClicked(sender, ce);
 			}
 		}

@@ -89,16 +89,7 @@ namespace SolnoRa.LiveUpdate.UI
 						case AvailableUpdatesColumns.ActionDownload:
 							if (Active)
 							{
-								// A Suspended download is resumed rather than started again from
-								// the beginning.
-								if (resource.State == PendingResourceStates.Suspended)
-								{
-									_application.LiveUpdateClient.Request(resource, ResourceRequests.Download);
-								}
-								else
-								{
-									_application.LiveUpdateClient.Request(resource, ResourceRequests.Download);
-								}
+								_application.LiveUpdateClient.Request(resource, ResourceRequests.Download);
 							}
 							break;
 
@@ -944,21 +935,21 @@ namespace SolnoRa.LiveUpdate.UI
 			{
 				if (_formWait != null)
 				{
-					PendingResourceCollection resoursesDocument = new PendingResourceCollection();
+					PendingResourceCollection newResources = new PendingResourceCollection();
 					foreach (PendingResource resource in e.Resources)
 					{
 						switch (resource.Type)
 						{
 							case PendingResourceTypes.Document:
 							case PendingResourceTypes.Update:
-								resoursesDocument.Add(resource);
+								newResources.Add(resource);
 								break;
 						}
 					}
 
 					string list = string.Empty;
 					string message = string.Empty;
-					switch (resoursesDocument.Count)
+					switch (newResources.Count)
 					{
 						case 0:
 							break;
@@ -966,13 +957,13 @@ namespace SolnoRa.LiveUpdate.UI
 							message = "1 nuovo aggiornamento disponibile:\r\n";
 							break;
 						default:
-							message = "Sono disponibili " + resoursesDocument.Count.ToString() + " nuovi aggiornamenti:\r\n";
+							message = "Sono disponibili " + newResources.Count.ToString() + " nuovi aggiornamenti:\r\n";
 							break;
 					}
 
-					if (resoursesDocument.Count > 0)
+					if (newResources.Count > 0)
 					{
-						foreach (PendingResource resource in resoursesDocument)
+						foreach (PendingResource resource in newResources)
 						{
 							list += "\r\n\t- " + resource.Description;
 						}

@@ -193,32 +193,32 @@ namespace SolnoRa.LiveUpdate.UI
 
 		private void RefreshStorageState()
 		{
+			Int32 nonInstallati = 0;
 			Int32 scaricati = 0;
-			Int32 scaricabili = 0;
 			// Only update definitions and updates count; other resource types in storage are
 			// ignored.
 			foreach (PendingResource resource in this._application.ServerState.StorageResources)
 			{
 				if ((resource.Type == PendingResourceTypes.Installation) || (resource.Type == PendingResourceTypes.Update))
 				{
-					scaricabili += 1;
+					scaricati += 1;
 					// This counter grows for each stored update that is not in the installed list.
 					if (this._application.ServerState.InstalledResources[resource.Id] == null)
 					{
-						scaricati += 1;
+						nonInstallati += 1;
 					}
 				}
 			}
 			// With nothing stored, the second label is cleared and the method returns before any
 			// Tag format is used.
-			if (scaricabili == 0)
+			if (scaricati == 0)
 			{
 				this.lblDownloads2.Text = "Nessun aggiornamento scaricato.";
 				this.lblDownloads1.ForeColor = Color.Black;
 				this.lblDownloads1.Text = String.Empty;
 				return;
 			}
-			if (scaricati == 0)
+			if (nonInstallati == 0)
 			{
 				this.lblDownloads1.ForeColor = Color.Black;
 				this.lblDownloads1.Text = "Tutti gli aggiornamenti scaricati risultano installati.";
@@ -227,9 +227,9 @@ namespace SolnoRa.LiveUpdate.UI
 			{
 				this.lblDownloads1.ForeColor = Color.Red;
 				// The label Tag must contain a {0} placeholder for the count.
-				this.lblDownloads1.Text = String.Format(this.lblDownloads1.Tag.ToString(), scaricati);
+				this.lblDownloads1.Text = String.Format(this.lblDownloads1.Tag.ToString(), nonInstallati);
 			}
-			this.lblDownloads2.Text = String.Format(this.lblDownloads2.Tag.ToString(), scaricabili);
+			this.lblDownloads2.Text = String.Format(this.lblDownloads2.Tag.ToString(), scaricati);
 		}
 
 		private void RefreshAvalilableState()

@@ -213,13 +213,13 @@ private System.Windows.Forms.Label label6;
 
 			// The service is the default running type; only the Base product version switches the
 			// service controller to the standalone server.
-			LiveUpdateServerRunningType s = LiveUpdateServerRunningType.RunAsService;
+			LiveUpdateServerRunningType runningType = LiveUpdateServerRunningType.RunAsService;
 			if (LiveUpdateEnvironment.Istance.ProductVersion == LiveUpdateEnvironment.LUVersion.Base)
-				s = LiveUpdateServerRunningType.RunAsStandAlone;
+				runningType = LiveUpdateServerRunningType.RunAsStandAlone;
 
 			// The service controller is built in the private constructor so every public overload
 			// gets one before any handler can reach it.
-			myServiceController = new LiveUpdateServiceController(s);
+			myServiceController = new LiveUpdateServiceController(runningType);
 		}
 
         /// <summary>

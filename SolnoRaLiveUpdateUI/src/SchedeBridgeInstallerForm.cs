@@ -196,7 +196,7 @@ namespace SolnoRa.LiveUpdate.UI
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
 			this.Name = "SchedeBridgeInstallerForm";
 			this.Text = "Operazioni pianificate";
-			this.Load += new System.EventHandler(this.SchedDownloadForm_Load);
+			this.Load += new System.EventHandler(this.SchedeBridgeInstallerForm_Load);
 			this.Controls.SetChildIndex(this.stiTabControl1, 0);
 			this.stiTabControl1.ResumeLayout(false);
 			this.stiTabPage1.ResumeLayout(false);
@@ -346,7 +346,7 @@ namespace SolnoRa.LiveUpdate.UI
 		{		
 			DateTime actualTime;
 			DateTime dt;
-			DayOfWeek DValue;
+			DayOfWeek day;
 			if( rbActivated.Checked == true )
 			{
 				_task.Activated = true;
@@ -375,8 +375,8 @@ namespace SolnoRa.LiveUpdate.UI
 						// Monday 10:00.
 						actualTime = DateTime.Now;
 						dt = DateTime.Now;
-						DValue = GetComboDay();
-						while( dt.DayOfWeek != DValue ) dt = dt.AddDays( 1 );						
+						day = GetComboDay();
+						while( dt.DayOfWeek != day ) dt = dt.AddDays( 1 );						
 						actualTime = DateTime.Now;
 						dt = new DateTime( dt.Year, dt.Month, dt.Day, cmbHour.SelectedIndex, 0, 0 );			
 						if( DateTime.Compare( actualTime, dt ) > 0 ) dt = dt.AddDays( 7 );
@@ -433,7 +433,7 @@ namespace SolnoRa.LiveUpdate.UI
 			EnableDisableItem();
 		}
 
-		private void SchedDownloadForm_Load(object sender, System.EventArgs e)
+		private void SchedeBridgeInstallerForm_Load(object sender, System.EventArgs e)
 		{
 		
 		}

@@ -33,12 +33,12 @@ namespace SolnoRa.LiveUpdate.UI
 			InitializeComponent();
 			// The controller type follows the product edition: Enterprise edition controls the
 			// enterprise service, everything else the standalone one.
-			SolnoRa.LiveUpdate.Runtime.LiveUpdateServerRunningType x = LiveUpdateServerRunningType.RunAsStandAlone;
+			LiveUpdateServerRunningType runningType = LiveUpdateServerRunningType.RunAsStandAlone;
 			if (LiveUpdateEnvironment.Istance.ProductVersion == LiveUpdateEnvironment.LUVersion.EnterpriseEdition)
 			{
-				x = LiveUpdateServerRunningType.RunAsService;
+				runningType = LiveUpdateServerRunningType.RunAsService;
 			}
-			myServiceController = new LiveUpdateServiceController(x);
+			myServiceController = new LiveUpdateServiceController(runningType);
 		}
 
 		public ServerForm(LiveUpdateApplication application) : this()
@@ -273,7 +273,7 @@ namespace SolnoRa.LiveUpdate.UI
 					_application.Exclamation("Si è verificato un errore nel tentativo di connessione." +
 						"\r\nErrore: " + ex.Message + "\r\n\r\nModificare le impostazioni del server o contattare l'amministratore di sistema."
 						+ "\r\n\r\nNB: Il problema potrebbe essere causato da una non corretta configurazione del firewall sulla postazione server, é quindi necessario abilitare la porta "
-						+ this.txtPort.Text.ToString() + ".");
+						+ this.txtPort.Text + ".");
 				}
 			}
 			return ret;
