@@ -86,11 +86,11 @@ namespace XPTable.Models
 		public TableModel()
 		{
 			Rows = new RowCollection(this);
-			Selections = new Selections(this);
+			Selections = new Selection(this);
 		}
 
 		public RowCollection Rows { get; private set; }
-		public Selections Selections { get; private set; }
+		public Selection Selections { get; private set; }
 
 		internal Table Table { get; set; }
 
@@ -188,12 +188,12 @@ namespace XPTable.Models
 	}
 
 	/// <summary>The selected rows of a table model.</summary>
-	public class Selections
+	public class Selection
 	{
 		private TableModel _owner;
 		private List<Row> _rows = new List<Row>();
 
-		internal Selections(TableModel owner) { _owner = owner; }
+		internal Selection(TableModel owner) { _owner = owner; }
 
 		/// <summary>The selected rows, in table order.</summary>
 		public Row[] SelectedItems

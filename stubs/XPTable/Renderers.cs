@@ -17,8 +17,8 @@ namespace XPTable.Renderers
 			{
 				format.LineAlignment = StringAlignment.Center;
 				format.Trimming = StringTrimming.EllipsisCharacter;
-				Rectangle text = new Rectangle(bounds.X + 3, bounds.Y, bounds.Width - 6, bounds.Height);
-				g.DrawString(column.Text, font, SystemBrushes.ControlText, text, format);
+				Rectangle textBounds = new Rectangle(bounds.X + 3, bounds.Y, bounds.Width - 6, bounds.Height);
+				g.DrawString(column.Text, font, SystemBrushes.ControlText, textBounds, format);
 			}
 		}
 	}

@@ -120,7 +120,7 @@ namespace XPTable.Models
 			StringAlignment align = column is NumberColumn ? StringAlignment.Far : StringAlignment.Near;
 			if (column is CheckBoxColumn)
 			{
-				ButtonState state = (cell.Checked ? ButtonState.Checked : ButtonState.Normal) | (cell.Enabled ? 0 : ButtonState.Inactive);
+				ButtonState state = (cell.Checked ? ButtonState.Checked : ButtonState.Normal) | (cell.Enabled ? ButtonState.Normal : ButtonState.Inactive);
 				ControlPaint.DrawCheckBox(g, r.X + (r.Width - 13) / 2, r.Y + (r.Height - 13) / 2, 13, 13, state | ButtonState.Flat);
 				return;
 			}
