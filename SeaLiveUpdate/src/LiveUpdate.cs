@@ -92,7 +92,8 @@ namespace SeaLiveUpdate
 
         private static bool StandAloneStart(LiveUpdate liveUpdateInstance)
         {
-            // Returns false without starting anything when the named mutex already exists.
+            // Returns false without starting anything when the named mutex exists or a standalone
+            // server already answers.
             if (IsAlreadyRunning() || new Client(SERVER_NAME).ServerRunning)
             {
                 return false;   //Esiste già un'altra istanza in esecuzione
